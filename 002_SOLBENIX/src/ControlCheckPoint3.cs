@@ -1,0 +1,47 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// Checkpoint reset for three points; each Tri trigger resets every checkpoint except its own.
+/// </summary>
+public class ControlCheckPoint3 : MonoBehaviour
+{
+    public GameObject Checkpoint1;
+    public GameObject Checkpoint2;
+    public GameObject Checkpoint3;
+    public Material defaultTexture;
+    public GameObject Checkpoint1Sound;
+    public GameObject Checkpoint2Sound;
+    public GameObject Checkpoint3Sound;
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+    /// <summary>
+    /// Default material and an enabled sound trigger together mark a checkpoint as not yet
+    /// activated.
+    /// </summary>
+    public void resetCheckPoint1()
+    {
+        Checkpoint1Sound.GetComponent<BoxCollider>().enabled = true;
+        Checkpoint1.GetComponent<Renderer>().material = defaultTexture;
+    }
+
+    public void resetCheckPoint2()
+    {
+        Checkpoint2Sound.GetComponent<BoxCollider>().enabled = true;
+        Checkpoint2.GetComponent<Renderer>().material = defaultTexture;
+    }
+    public void resetCheckPoint3()
+    {
+        Checkpoint3Sound.GetComponent<BoxCollider>().enabled = true;
+        Checkpoint3.GetComponent<Renderer>().material = defaultTexture;
+    }
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// Entering it resets every checkpoint except 4, so checkpoint 4 stays the only one marked.
+/// </summary>
+public class Trig4 : MonoBehaviour
+{
+    public ControlCheckPoint5 check;
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+
+    void OnTriggerEnter(Collider col)
+    {
+        if (col.gameObject.tag == "Player")
+        {
+            check.resetCheckPoint1();
+            check.resetCheckPoint2();
+            check.resetCheckPoint3();
+            check.resetCheckPoint5();
+        }
+    }
+
+}
