@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class LoadWinScreen : MonoBehaviour
+public partial class LoadWinScreen : MonoBehaviour
 {   
     public GameObject WinScreen;
     public ApplicationLoad obj;
