@@ -98,7 +98,7 @@ namespace UnityEngine
                 foreach (var other in Physics.Solids(this))
                 {
                     Bounds me = bounds, it = other.bounds;
-                    if (!me.Intersects(it) || me.max[axis] - it.min[axis] < 1e-4f || it.max[axis] - me.min[axis] < 1e-4f) continue;
+                    if (!Physics.Penetrates(me, it)) continue;
                     p = transform.position;
                     p[axis] += motion[axis] > 0 ? it.min[axis] - me.max[axis] : it.max[axis] - me.min[axis];
                     transform.position = p;
@@ -147,6 +147,14 @@ namespace UnityEngine
         static IEnumerable<Collider> All() => Engine.Components().OfType<Collider>().Where(c => c.Live);
         internal static IEnumerable<Collider> Solids(Collider self) =>
             All().Where(c => !c.isTrigger && c.gameObject != self.gameObject && !(c is CharacterController));
+
+        /// <summary>Overlap deeper than a hair on every axis, not just touching faces.</summary>
+        internal static bool Penetrates(Bounds a, Bounds b)
+        {
+            for (int i = 0; i < 3; i++)
+                if (Math.Min(a.max[i] - b.min[i], b.max[i] - a.min[i]) <= 1e-4f) return false;
+            return true;
+        }
 
         static bool Touch(Collider a, Collider b)
         {

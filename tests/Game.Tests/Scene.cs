@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts in a new scene with its own PlayerPrefs file, as a scene load would.</summary>
+public abstract class SceneTest : IDisposable
+{
+    protected SceneTest()
+    {
+        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
+        Host.NewScene();
+    }
+
+    public void Dispose()
+    {
+        Assert.Empty(Host.errors);
+        File.Delete(PlayerPrefs.path);
+    }
+
+    protected static GameObject Make(string name, Vector3 position = default, string tag = "Untagged")
+    {
+        var go = new GameObject(name) { tag = tag };
+        go.transform.position = position;
+        return go;
+    }
+
+    protected static T Make<T>(string name, Vector3 position = default, string tag = "Untagged") where T : Component =>
+        Make(name, position, tag).AddComponent<T>();
+}
