@@ -54,7 +54,7 @@ public class LevelLeader : MonoBehaviour
 		levelScore7 = PlayerPrefs.GetInt("attempts7");
 		levelScore8 = PlayerPrefs.GetInt("attempts8");
 		levelScore9 = PlayerPrefs.GetInt("attempts9");
-		levelScore10 = PlayerPrefs.GetInt("attemps10");
+		levelScore10 = PlayerPrefs.GetInt("attempts10");
 		levelScore11 = PlayerPrefs.GetInt("attempts11");
 		levelScore12 = PlayerPrefs.GetInt("attempts12");
 		levelScore13 = PlayerPrefs.GetInt("attempts13");

@@ -67,18 +67,18 @@ public class WorldEndScreen : MonoBehaviour
 	/// <summary>
 	/// Loads scene "Level" + level, e.g. level 3 gives "Level3".
 	/// </summary>
-	void  WinScreen1 ( int level   ){
+	public void  WinScreen1 ( int level   ){
 		Time.timeScale = 1;
 		Application.LoadLevel ("Level" + level );
 	}
 	
-	void  WinScreen2 ( int level   ){
+	public void  WinScreen2 ( int level   ){
 		Time.timeScale = 1;
 		// Scene names here read "W2_Level" + level, e.g. "W2_Level4".
 		Application.LoadLevel ("W2_Level" + level );
 	}
 	
-	void  WinScreen3 ( int level   ){
+	public void  WinScreen3 ( int level   ){
 		Time.timeScale = 1;
 		Application.LoadLevel ("W3_Level" + level );
 	}

@@ -17,7 +17,6 @@ public class LoadBest17 : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-        player.deaths = 0;
 
         if (PlayerPrefs.HasKey("PlayNormal"))
         {
@@ -27,6 +26,7 @@ public class LoadBest17 : MonoBehaviour
         {
             player = obj.Avatar.GetComponent<Player>();
         }
+        player.deaths = 0;
 		click_playerpref_key = "attempts17";
 		CheckForPlayerPrefs ();
 	}
