@@ -10,6 +10,9 @@ namespace SOLBENIX {
         public LodLevel lodLevel;
         public float maxCoveragePercent;
 
+        public LodSetting() {
+        }
+
         public LodSetting(LodLevel lodLevel, float maxCoveragePercent) {
             this.lodLevel = lodLevel;
             this.maxCoveragePercent = maxCoveragePercent;

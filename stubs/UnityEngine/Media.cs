@@ -12,6 +12,18 @@ namespace UnityEngine
         public float nearClipPlane = 0.3f, farClipPlane = 1000, fieldOfView = 60, aspect = 16f / 9;
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
         public static Camera main => Engine.Components().OfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera" && c.gameObject.activeInHierarchy);
+        /// <summary>Viewport x, y (0..1 across the view) and the depth z along the camera's forward.</summary>
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            Vector3 local = transform.InverseTransformDirection(p - transform.position);
+            float h = local.z * (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            return h == 0 ? new Vector3(0.5f, 0.5f, 0) : new Vector3(0.5f + local.x / (2 * h * aspect), 0.5f + local.y / (2 * h), local.z);
+        }
+        public Vector3 ViewportToWorldPoint(Vector3 v)
+        {
+            float h = v.z * (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            return transform.position + transform.TransformDirection(new Vector3((v.x - 0.5f) * 2 * h * aspect, (v.y - 0.5f) * 2 * h, v.z));
+        }
     }
 
     public class Shader : Object
@@ -77,13 +89,13 @@ namespace UnityEngine
     }
     public class MeshRenderer : Renderer { }
 
-    public class AnimationClip : Object
+    public partial class AnimationClip : Object
     {
         public bool legacy;
         public float length;
     }
 
-    public class AnimationState
+    public partial class AnimationState
     {
         public string name;
         public float speed = 1;
@@ -91,7 +103,7 @@ namespace UnityEngine
     }
 
     /// <summary>Legacy animation: keeps the clips it was asked to play (played) and the one playing.</summary>
-    public class Animation : Behaviour
+    public partial class Animation : MonoBehaviour
     {
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
         public AnimationClip clip;
@@ -113,10 +125,12 @@ namespace UnityEngine
         {
             played.Add(name);
             playing = name;
+            foreach (var s in states.Values) s.enabled = s.name == name;
+            this[name].time = 0;
             return true;
         }
         public void AddClip(AnimationClip c, string name) { this[name].clip = c; if (clip == null) clip = c; }
-        public void Stop() => playing = null;
+        public void Stop() { playing = null; foreach (var s in states.Values) s.enabled = false; }
         internal override void Cloned() => played = new List<string>();
     }
 
