@@ -9,7 +9,7 @@ public class FadeInParticle : MonoBehaviour
  
  public virtual void Update () 
  {
-	 timer -= 1;
+	 if (timer > 0) timer -= 1;
 	 color = new Color32(120,120,108,11);
 	 // Alpha falls by one every 50 frames: 500 gives 10. This counts frames, not seconds.
 	 color.a = ((byte)(timer/50));

@@ -201,12 +201,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Colliders the ray starts inside are not hit, as in Unity.</summary>
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.MaxValue, int layerMask = DefaultRaycastLayers)
         {
             var hits = new List<RaycastHit>();
             Vector3 dir = direction.normalized;
             foreach (var c in All())
-                if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.IntersectRay(origin, dir, out float d) && d <= maxDistance)
+                if ((layerMask & (1 << c.gameObject.layer)) != 0 && !c.bounds.Contains(origin) && c.bounds.IntersectRay(origin, dir, out float d) && d <= maxDistance)
                     hits.Add(new RaycastHit { collider = c, distance = d, point = origin + dir * d });
             return hits.OrderBy(h => h.distance).ToArray();
         }
