@@ -71,7 +71,7 @@ namespace SOLBENIX {
             bool restart = true;
 
             // A fragment never reaches the server, so the first page re-sends it as a query string
-            // to the token path.
+            // to the token path, redirectUrl + "token/".
             if(Settings.oauth.redirectUrl == currentUrl) {
                 // cannot access urlFragment. get around this restriction by taking it off fragment and routing it to a token url.
                 string responseString = @"
@@ -79,7 +79,7 @@ namespace SOLBENIX {
                         <BODY> 
                             <script language='javascript'>
                                 window.location.assign(
-                                    """ + Settings.oauth.redirectUrl + @"/token/?"" + window.location.hash.substring(1)
+                                    """ + Settings.oauth.redirectUrl + @"token/?"" + window.location.hash.substring(1)
                                 );
                             </script>
                         </BODY>

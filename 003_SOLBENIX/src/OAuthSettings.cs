@@ -22,6 +22,12 @@ namespace SOLBENIX {
         public string macRedirectUrl = "http://localhost:8888/";
 
         /// <summary>
+        /// The web service: its sign-in page and the web API's entry point, whose host gets the token.
+        /// </summary>
+        public string authorizeUrl;
+        public string bootstrapUrl;
+
+        /// <summary>
         /// Returns null on platforms not listed.
         /// </summary>
         public  string appID {

@@ -20,13 +20,13 @@ namespace UnityEngine
         public static readonly List<Exception> errors = new List<Exception>();
         internal static readonly HashSet<string> clicks = new HashSet<string>();
 
-        /// <summary>An empty scene: objects, time, input and requests cleared; PlayerPrefs stay.
-        /// Objects built before the first Step wake together then, as a loaded scene's do.</summary>
+        /// <summary>An empty scene: objects (but those kept by DontDestroyOnLoad), time, input and requests
+        /// cleared; PlayerPrefs stay. Objects built before the first Step wake together then, as a loaded scene's do.</summary>
         public static void NewScene()
         {
             Engine.loading = true;
-            foreach (var g in Engine.objects.ToList()) Engine.DestroyNow(g);
-            Engine.objects.Clear(); Engine.pending.Clear(); Physics.contacts.Clear();
+            foreach (var g in Engine.objects.Where(g => !g.Kept).ToList()) Engine.DestroyNow(g);
+            Engine.objects.RemoveAll(g => !g.Kept); Engine.pending.Clear(); Physics.contacts.Clear();
             Time.time = 0; Time.frameCount = 0; Time.timeScale = 1; Time.deltaTime = 0;
             Input.Clear(); clicks.Clear(); errors.Clear(); requestedScene = null;
             Application.platform = RuntimePlatform.WindowsPlayer;

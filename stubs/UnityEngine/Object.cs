@@ -26,6 +26,8 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
         public static T FindObjectOfType<T>() where T : Object =>
             Engine.Components().OfType<T>().FirstOrDefault(c => !(c is Component k) || k.gameObject.activeInHierarchy);
+        /// <summary>The object (a component's: its object) stays when Host.NewScene loads the next scene.</summary>
+        public static void DontDestroyOnLoad(Object target) { var go = target as GameObject ?? (target as Component)?.gameObject; if (go != null) go.kept = true; }
         public static Object Instantiate(Object original) => Engine.Clone(original, null);
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
@@ -43,7 +45,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         bool active = true;
-        internal bool asset;
+        internal bool asset, kept;
+        internal bool Kept => transform.parent == null ? kept : transform.parent.gameObject.Kept;
         public string tag = "Untagged";
         public int layer;
 
