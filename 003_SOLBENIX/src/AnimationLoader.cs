@@ -55,26 +55,25 @@ namespace SOLBENIX
                     promise.Reject(new Error("Unexpected animation content-type header count", "ANIMLOAD-2"));
                 } else if (contentType[0] == FormatMarm) {
                     MarmLoader.Load(httpPromise, url)
-                        .MatchVal(marm =>
-                            AnimationParser.ParseMarmAnimation(marm).Match(anim => promise.Accept(anim), err => promise.Reject(err)));
+                        .Match(marm =>
+                            AnimationParser.ParseMarmAnimation(marm).Match(anim => promise.Accept(anim), err => promise.Reject(err)), err => promise.Reject(err));
                 } else if (contentType[0] == FormatJson) {
                     // JSON carries no kind marker, so skeletal or morph is inferred from the URL
                     // path.
                     var isSkel = url.LocalPath.Contains("/animation/skeletal/");
                     var isMorp = url.LocalPath.Contains("/animation/morph/");
-                    // After this rejection the JSON load still runs and may try to settle the
-                    // promise again, treating the data as morph.
                     if (!isSkel && !isMorp) {
                         promise.Reject(new Error("Unexpected animation keyframe type " + contentType[0], "ANIMLOAD-3"));
+                        return;
                     }
                     ServiceProvider
                         .Get().jsonLoader.Load<JsonAnimationDef>(httpPromise, url)
-                        .MatchVal(def =>
-                            AnimationParser.ParseJsonAnimation(def, isSkel).Match(anim => promise.Accept(anim), err => promise.Reject(err)));
+                        .Match(def =>
+                            AnimationParser.ParseJsonAnimation(def, isSkel).Match(anim => promise.Accept(anim), err => promise.Reject(err)), err => promise.Reject(err));
                 } else if (contentType[0] == FormatCompact) {
                     MarmLoader.Load(httpPromise, url)
-                        .MatchVal(marm =>
-                            AnimationParser.ParseCompactAnimation(marm).Match(anim => promise.Accept(anim), err => promise.Reject(err)));
+                        .Match(marm =>
+                            AnimationParser.ParseCompactAnimation(marm).Match(anim => promise.Accept(anim), err => promise.Reject(err)), err => promise.Reject(err));
                 } else {
                     promise.Reject(new Error("Unexpected animation content type " + contentType[0], "ANIMLOAD-4"));
                 }

@@ -68,6 +68,8 @@ namespace UnityEngine
         public Texture GetTexture(string p) => properties.TryGetValue(p, out var v) ? v as Texture : null;
         public void SetTextureOffset(string p, Vector2 o) => properties[p + "_ST_offset"] = o;
         public Vector2 GetTextureOffset(string p) => properties.TryGetValue(p + "_ST_offset", out var v) ? (Vector2)v : Vector2.zero;
+        public void SetTextureScale(string p, Vector2 s) => properties[p + "_ST_scale"] = s;
+        public Vector2 GetTextureScale(string p) => properties.TryGetValue(p + "_ST_scale", out var v) ? (Vector2)v : new Vector2(1, 1);
         public void EnableKeyword(string k) => keywords.Add(k);
         public void DisableKeyword(string k) => keywords.Remove(k);
         public bool IsKeywordEnabled(string k) => keywords.Contains(k);
