@@ -11,52 +11,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The avatar pipeline against the web-service stand-in, serving a copy of its asset folder.</summary>
-public class AvatarTests : SceneTest, IDisposable
+public class AvatarTests : ServiceTest
 {
-    readonly string assets = Path.Combine(Path.GetTempPath(), "assets-" + Guid.NewGuid());
-    readonly SolbenixServer server;
-
-    public AvatarTests()
-    {
-        foreach (string file in Directory.GetFiles(AssetFolder(), "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(assets, Path.GetRelativePath(AssetFolder(), file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
-        server = SolbenixServer.Start(0, assets);
-        ServiceProvider.Get();
-        Solbenix.Disconnect();
-        Settings.oauth.authorizeUrl = server.AuthorizeUrl.ToString();
-        Settings.oauth.bootstrapUrl = server.BootstrapUrl.ToString();
-    }
-
-    public new void Dispose()
-    {
-        Solbenix.Disconnect();
-        server.Dispose();
-        Directory.Delete(assets, true);
-        base.Dispose();
-    }
-
-    static string AssetFolder([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "../../stubs/SolbenixService/assets");
-
-    static (T val, Error err) Wait<T>(Promise<T> promise)
-    {
-        bool done = false; T val = default; Error err = null;
-        promise.Match(v => { val = v; done = true; }, e => { err = e; done = true; });
-        for (var until = DateTime.UtcNow.AddSeconds(10); !done && DateTime.UtcNow < until; Thread.Sleep(2)) Host.Step();
-        Assert.True(done, "still pending");
-        return (val, err);
-    }
-
-    static T Loaded<T>(Promise<T> promise)
-    {
-        var (val, err) = Wait(promise);
-        Assert.Null(err);
-        return val;
-    }
-
     /// <summary>Writes a copy of an asset, changed, under broken/ and gives its URL.</summary>
     Uri Broken(string path, string name, Func<byte[], byte[]> change)
     {
@@ -68,15 +24,7 @@ public class AvatarTests : SceneTest, IDisposable
     static Func<byte[], byte[]> Replace(string text, string with) =>
         bytes => Encoding.Latin1.GetBytes(Encoding.Latin1.GetString(bytes).Replace(text, with));
 
-    UserModel SignIn()
-    {
-        var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-        string location = browser.GetAsync(server.AuthorizeUrl + "?client_id=test&redirect_uri=http://x/").Result.Headers.Location.OriginalString;
-        PlayerPrefs.SetString(OAuthSettings.tokenKey, location.Split("#token=")[1]);
-        return Loaded(Solbenix.Connect(true));
-    }
-
-    AssetInfo LoadAvatar() => Loaded(Make<LocalAssetLoader>("avatar").Load(SignIn()));
+    AssetInfo LoadAvatar() => Loaded(Make<LocalAssetLoader>("avatar").Load(SignedIn()));
 
     static Camera MainCamera(float distance) => Make<Camera>("camera", new Vector3(0, 1, -distance), "MainCamera");
 
@@ -128,7 +76,7 @@ public class AvatarTests : SceneTest, IDisposable
     [Fact]
     public void OutfitLookIsLoadedAsItsOwnAsset()
     {
-        UserModel user = SignIn();
+        UserModel user = SignedIn();
         var outfits = Loaded(ServiceProvider.Get().restCache.Get<OutfitCollection, CollectionInfo<OutfitModel>>(user.relations["outfits"]));
         AssetInfo look = Loaded(Make<LocalAssetLoader>("look").Load(outfits.info.items[0]));
         Assert.Empty(look.attachmentObjects);

@@ -14,7 +14,7 @@ public abstract class SceneTest : IDisposable
         Host.NewScene();
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Assert.Empty(Host.errors);
         File.Delete(PlayerPrefs.path);

@@ -10,67 +10,18 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Sign-in and the REST models against the web-service stand-in, on a loopback port of the test's own.</summary>
-public class SolbenixTests : SceneTest, IDisposable
+public class SolbenixTests : ServiceTest
 {
-    static readonly HttpClient browserClient = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-    readonly SolbenixServer server = SolbenixServer.Start(0, System.IO.Path.GetTempPath());
-    readonly Action<string> hostOpenURL = Host.openURL;
     readonly GameObject sdk;
 
     public SolbenixTests()
     {
         sdk = ServiceProvider.Get().gameObject; // made on the desktop, so requests go through WWW
-        Solbenix.Disconnect();
-        Settings.oauth.authorizeUrl = server.AuthorizeUrl.ToString();
-        Settings.oauth.bootstrapUrl = server.BootstrapUrl.ToString();
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         Settings.oauth.editorRedirectUrl = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
         probe.Stop();
         Host.openURL = url => throw new InvalidOperationException("no sign-in expected: " + url);
-    }
-
-    public new void Dispose()
-    {
-        server.Dispose();
-        Host.openURL = hostOpenURL;
-        base.Dispose();
-    }
-
-    static (T val, Error err) Wait<T>(Promise<T> promise)
-    {
-        bool done = false; T val = default; Error err = null;
-        promise.Match(v => { val = v; done = true; }, e => { err = e; done = true; });
-        for (var until = DateTime.UtcNow.AddSeconds(10); !done && DateTime.UtcNow < until; Thread.Sleep(2)) Host.Step();
-        Assert.True(done, "still pending");
-        return (val, err);
-    }
-
-    static HttpResponseMessage Open(string url) => browserClient.Send(new HttpRequestMessage(HttpMethod.Get, url));
-
-    /// <summary>The browser's first step: the sign-in page answers with a redirect to the redirect URL and its fragment.</summary>
-    static string SignInRedirect(string url) => Open(url).Headers.Location.OriginalString;
-
-    /// <summary>A desktop browser: follows the redirect without its fragment, then does what the page's script does
-    /// (window.location.assign(prefix + window.location.hash.substring(1))).</summary>
-    static void Browse(string url)
-    {
-        string location = SignInRedirect(url);
-        int hash = location.IndexOf('#');
-        string page = Open(location.Substring(0, hash)).Content.ReadAsStringAsync().Result;
-        var script = Regex.Match(page, @"assign\(\s*""([^""]*)""\s*\+\s*window\.location\.hash\.substring\(1\)");
-        Assert.True(script.Success, page);
-        Open(script.Groups[1].Value + location.Substring(hash + 1));
-    }
-
-    /// <summary>A token kept on the device from an earlier sign-in.</summary>
-    void KeepToken() =>
-        PlayerPrefs.SetString(OAuthSettings.tokenKey, SignInRedirect(server.AuthorizeUrl + "?client_id=test&redirect_uri=http://x/").Split("#token=")[1]);
-
-    UserModel SignedIn()
-    {
-        KeepToken();
-        return Wait(Solbenix.Connect(true)).val;
     }
 
     [Fact]
