@@ -6,19 +6,6 @@ using Xunit;
 
 public class CheckpointTests : SceneTest
 {
-    static GameObject Trigger(string name, float x, string tag = "Untagged")
-    {
-        var box = Make<BoxCollider>(name, new Vector3(x, 0, 0), tag);
-        box.isTrigger = true;
-        return box.gameObject;
-    }
-
-    static void MoveTo(GameObject go, float x)
-    {
-        go.transform.position = new Vector3(x, 0, 0);
-        Host.Step();
-    }
-
     [Fact]
     public void CheckpointsMoveTheSpawnRespawnSendsBackAndThePadSpawnsACheckpoint()
     {

@@ -4,12 +4,6 @@ using Xunit;
 
 public class CoinTests : SceneTest
 {
-    static void MoveTo(GameObject go, float x)
-    {
-        go.transform.position = new Vector3(x, 0, 0);
-        Host.Step();
-    }
-
     [Fact]
     public void CoinsAndCollectiblesCountUpToTheExitAndTheBotCollectsTheKey()
     {

@@ -3,12 +3,6 @@ using Xunit;
 
 public class LevelEndTests : SceneTest
 {
-    static void MoveTo(GameObject go, float x)
-    {
-        go.transform.position = new Vector3(x, 0, 0);
-        Host.Step();
-    }
-
     static T End<T>(float x) where T : Component
     {
         var box = Make<BoxCollider>(typeof(T).Name, new Vector3(x, 0, 0));

@@ -27,6 +27,20 @@ public abstract class SceneTest : IDisposable
         return go;
     }
 
+    protected static GameObject Trigger(string name, float x, string tag = "Untagged")
+    {
+        var box = Make<BoxCollider>(name, new Vector3(x, 0, 0), tag);
+        box.isTrigger = true;
+        return box.gameObject;
+    }
+
+    /// <summary>Puts the object at x on the line the level tests play along, then runs a frame.</summary>
+    protected static void MoveTo(GameObject go, float x)
+    {
+        go.transform.position = new Vector3(x, 0, 0);
+        Host.Step();
+    }
+
     protected static T Make<T>(string name, Vector3 position = default, string tag = "Untagged") where T : Component =>
         Make(name, position, tag).AddComponent<T>();
 }

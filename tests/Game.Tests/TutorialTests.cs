@@ -4,12 +4,6 @@ using Xunit;
 
 public class TutorialTests : SceneTest
 {
-    static void MoveTo(GameObject go, float x)
-    {
-        go.transform.position = new Vector3(x, 0, 0);
-        Host.Step();
-    }
-
     static Camera Cam(string name)
     {
         var cam = Make<Camera>(name);
