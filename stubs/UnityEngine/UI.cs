@@ -63,7 +63,8 @@ namespace UnityEngine.UI
         public Text captionText;
         public DropdownEvent onValueChanged = new DropdownEvent();
         int selected;
-        public int value { get => selected; set { if (selected != value) { selected = value; onValueChanged.Invoke(value); } } }
+        /// <summary>Kept within the options; a change is reported with the value kept.</summary>
+        public int value { get => selected; set { if (selected != value && options.Count > 0) { selected = System.Math.Clamp(value, 0, options.Count - 1); onValueChanged.Invoke(selected); } } }
     }
 }
 
