@@ -71,7 +71,7 @@ namespace SOLBENIX {
             bool restart = true;
 
             // A fragment never reaches the server, so the first page re-sends it as a query string
-            // to the token path, redirectUrl + "token/".
+            // to the token path.
             if(Settings.oauth.redirectUrl == currentUrl) {
                 // cannot access urlFragment. get around this restriction by taking it off fragment and routing it to a token url.
                 string responseString = @"

@@ -26,8 +26,6 @@ namespace SolbenixService
             (".anim.compact", "model/x-solbenix-animation-compact"),
             (".json", "application/json"),
             (".png", "image/png"),
-            (".jpg", "image/jpeg"),
-            (".jpeg", "image/jpeg"),
         };
 
         static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -118,28 +116,24 @@ namespace SolbenixService
         }
 
         /// <summary>
-        /// GET /authorize?client_id=..&redirect_uri=..[&response_type=token][&user=name][&deny=1]: signs in at once
-        /// (as the first seed user unless user names another) and answers 302 to redirect_uri#token=..,
-        /// or to redirect_uri#error=.. when refused.
+        /// GET /authorize?client_id=..&redirect_uri=..[&response_type=token]: signs in at once (as the first
+        /// seed user) and answers 302 to redirect_uri#token=.., or to redirect_uri#error=.. when refused.
         /// </summary>
         void SignIn(HttpListenerRequest request, HttpListenerResponse response)
         {
             var query = request.QueryString;
             string redirect = query["redirect_uri"];
             if (!Uri.TryCreate(redirect, UriKind.Absolute, out _)) throw new HttpError(400, "redirect_uri must be an absolute URL");
-            string userId = data.UserIdByName(query["user"] ?? data.DefaultUsername);
             string fragment;
-            if (RefuseSignIn || query["deny"] != null) {
+            if (RefuseSignIn) {
                 fragment = "error=access_denied";
             } else if (string.IsNullOrEmpty(query["client_id"])) {
                 fragment = "error=invalid_client";
             } else if (query["response_type"] != null && query["response_type"] != "token") {
                 fragment = "error=unsupported_response_type";
-            } else if (userId == null) {
-                fragment = "error=unknown_user";
             } else {
                 string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
-                tokens[token] = userId;
+                tokens[token] = data.DefaultUserId;
                 fragment = "token=" + token;
             }
             int hash = redirect.IndexOf('#');
@@ -164,44 +158,31 @@ namespace SolbenixService
             switch (parts) {
                 case ["bootstrap"]: Allow("GET"); result = data.Bootstrap(me); break;
                 case ["users", var id]: Allow("GET"); result = data.UserDoc(id); break;
-                case ["users", var id, "friends"]: Allow("GET"); result = data.Friends(id, Offset(request), Limit(request)); break;
-                case ["users", var id, "outfits"]: Allow("GET"); result = data.Outfits(id, Offset(request), Limit(request)); break;
+                case ["users", var id, "friends"]: Allow("GET"); result = data.Friends(id, Limit(request)); break;
+                case ["users", var id, "outfits"]: Allow("GET"); result = data.Outfits(id, Limit(request)); break;
                 case ["users", var id, "look"]: Allow("GET"); result = data.UserLook(id); break;
-                case ["outfits", var id]: Allow("GET"); result = data.OutfitDoc(id); break;
                 case ["outfits", var id, "look"]: Allow("GET"); result = data.OutfitLook(id); break;
-                case ["outfits", var id, "products"]: Allow("GET"); result = data.OutfitProducts(id, Offset(request), Limit(request)); break;
-                case ["products", var pid]: Allow("GET"); result = data.ProductDoc(pid); break;
+                case ["outfits", var id, "products"]: Allow("GET"); result = data.OutfitProducts(id, Limit(request)); break;
                 case ["photos"]:
-                    Allow("GET", "POST");
-                    if (method == "GET") { result = data.Photos(me, Offset(request), Limit(request)); break; }
+                    Allow("POST");
                     Json(response, 201, data.AddPhoto(me, Body(request)));
-                    return;
-                case ["photos", var id]: Allow("GET"); result = data.PhotoDoc(id); break;
-                case ["photos", var id, "image"]:
-                    Allow("GET");
-                    var photo = data.PhotoById(id);
-                    Bytes(response, 200, photo.contentType, photo.image);
                     return;
                 case ["feed"]: Allow("GET"); result = data.Feed(); break;
                 case ["feed", "elements"]:
                     Allow("GET", "POST");
-                    if (method == "GET") { result = data.FeedElements(Offset(request), Limit(request)); break; }
+                    if (method == "GET") { result = data.FeedElements(Limit(request)); break; }
                     Json(response, 201, data.AddFeedElement(me, Body(request)));
                     return;
-                case ["feed", "elements", var id]: Allow("GET"); result = data.FeedElementDoc(id); break;
                 default: throw new HttpError(404, "not found: " + request.Url.AbsolutePath);
             }
             Json(response, 200, result);
         }
 
-        static int Offset(HttpListenerRequest request) => Number(request, "offset", 0);
-        static int Limit(HttpListenerRequest request) => Number(request, "limit", DefaultLimit);
-
-        static int Number(HttpListenerRequest request, string name, int fallback)
+        static int Limit(HttpListenerRequest request)
         {
-            string text = request.QueryString[name];
-            if (text == null) return fallback;
-            if (!int.TryParse(text, out int value) || value < 0) throw new HttpError(400, name + " must be a whole number >= 0");
+            string text = request.QueryString["limit"];
+            if (text == null) return DefaultLimit;
+            if (!int.TryParse(text, out int value) || value < 0) throw new HttpError(400, "limit must be a whole number >= 0");
             return value;
         }
 
