@@ -51,15 +51,12 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get; } = 0.02f;
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; internal set; }
     }
 
-    public class YieldInstruction { }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
@@ -68,7 +65,7 @@ namespace UnityEngine
     /// <summary>Something a coroutine can wait on until it is done (WWW).</summary>
     internal interface IWaitable { bool isDone { get; } }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -191,7 +188,6 @@ namespace UnityEngine
                 foreach (var g in objects.Where(g => g.transform.parent == null).ToList()) WakeTree(g);
             }
             Time.frameCount++;
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
             foreach (var mb in Live().Where(m => !m.started).ToList())
@@ -237,12 +233,6 @@ namespace UnityEngine
             else if (obj is Transform t) DestroyNow(t.gameObject);
             else if (obj is Component c) { c.destroyed = true; c.gameObject.components.Remove(c); c.OnDestroyed(); }
             else obj.destroyed = true;
-        }
-
-        internal static IEnumerator InvokeLater(MonoBehaviour mb, string method, float delay)
-        {
-            yield return new WaitForSeconds(delay);
-            Call(mb, method);
         }
 
         /// <summary>Copies an object; a GameObject with its children and components, references

@@ -57,7 +57,7 @@ namespace UnityEngine
             keywords = new HashSet<string>(source.keywords);
         }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); }
         public bool HasProperty(string p) => properties.ContainsKey(p) || p == "_Color" || p == "_MainTex";
         public void SetColor(string p, Color c) => properties[p] = c;
         public Color GetColor(string p) => properties.TryGetValue(p, out var v) ? (Color)v : Color.white;
@@ -69,10 +69,8 @@ namespace UnityEngine
         public void SetTextureOffset(string p, Vector2 o) => properties[p + "_ST_offset"] = o;
         public Vector2 GetTextureOffset(string p) => properties.TryGetValue(p + "_ST_offset", out var v) ? (Vector2)v : Vector2.zero;
         public void SetTextureScale(string p, Vector2 s) => properties[p + "_ST_scale"] = s;
-        public Vector2 GetTextureScale(string p) => properties.TryGetValue(p + "_ST_scale", out var v) ? (Vector2)v : new Vector2(1, 1);
         public void EnableKeyword(string k) => keywords.Add(k);
         public void DisableKeyword(string k) => keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => keywords.Contains(k);
     }
 
     public class Renderer : Component
@@ -80,7 +78,6 @@ namespace UnityEngine
         public bool enabled = true;
         public int sortingOrder;
         public Material[] materials = new Material[0];
-        public Material sharedMaterial { get => materials.FirstOrDefault(); set => materials = new[] { value }; }
         public Material material
         {
             get => materials.FirstOrDefault();
@@ -112,7 +109,6 @@ namespace UnityEngine
         /// <summary>Every clip name played, in order.</summary>
         public List<string> played = new List<string>();
         public string playing { get; private set; }
-        public bool isPlaying => playing != null;
         public AnimationState this[string name]
         {
             get
@@ -132,7 +128,6 @@ namespace UnityEngine
             return true;
         }
         public void AddClip(AnimationClip c, string name) { this[name].clip = c; if (clip == null) clip = c; }
-        public void Stop() { playing = null; foreach (var s in states.Values) s.enabled = false; }
         internal override void Cloned() => played = new List<string>();
     }
 
@@ -141,12 +136,8 @@ namespace UnityEngine
     /// <summary>Keeps the clips played (played).</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public bool mute;
-        public float volume = 1;
         public List<AudioClip> played = new List<AudioClip>();
         public void PlayOneShot(AudioClip c) => played.Add(c);
-        public void Play() => played.Add(clip);
         internal override void Cloned() => played = new List<AudioClip>();
     }
 
@@ -170,7 +161,7 @@ namespace UnityEngine
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+    public enum FullScreenMovieControlMode { CancelOnInput }
 
     /// <summary>Movies are not shown; the host sees which were asked for.</summary>
     public class Handheld

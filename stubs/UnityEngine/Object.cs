@@ -23,7 +23,6 @@ namespace UnityEngine
 
         /// <summary>Removed at the end of the frame, or after t seconds of game time.</summary>
         public static void Destroy(Object obj, float t = 0) { if (!IsNull(obj)) Engine.ScheduleDestroy(obj, Time.time + t); }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
         public static T FindObjectOfType<T>() where T : Object =>
             Engine.Components().OfType<T>().FirstOrDefault(c => !(c is Component k) || k.gameObject.activeInHierarchy);
         /// <summary>The object (a component's: its object) stays when Host.NewScene loads the next scene.</summary>
@@ -89,7 +88,6 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type) => transform.SelfAndDescendants()
             .SelectMany(t => t.gameObject.components.Where(c => !c.destroyed && type.IsInstanceOfType(c))).ToArray();
         public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        public static GameObject FindWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
         /// <summary>Calls the named method on every script of this object.</summary>
         public void SendMessage(string method, object value = null) => Engine.Send(this, method, value == null ? new object[0] : new[] { value });
     }
@@ -98,7 +96,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        public string tag { get => gameObject.tag; }
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
@@ -106,8 +104,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
-        public Component[] GetComponentsInChildren(Type type) => gameObject.GetComponentsInChildren(type);
-        public bool CompareTag(string t) => gameObject.tag == t;
         /// <summary>After Instantiate copied this component: lists it owns are copied too.</summary>
         internal virtual void Cloned() { }
     }
@@ -115,7 +111,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled = true;
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -132,8 +127,6 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; coroutines.Clear(); }
-        public void Invoke(string method, float delay) => StartCoroutine(Engine.InvokeLater(this, method, delay));
     }
 
     public class ScriptableObject : Object
@@ -141,7 +134,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
@@ -162,7 +155,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
         public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         internal IEnumerable<Transform> SelfAndDescendants() => new[] { this }.Concat(children.SelectMany(c => c.SelfAndDescendants()));
 
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
@@ -176,11 +168,9 @@ namespace UnityEngine
             get => parentT == null ? localRotation : parentT.rotation * localRotation;
             set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -192,18 +182,9 @@ namespace UnityEngine
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         /// <summary>Moves in local space, as Unity's default.</summary>
         public void Translate(Vector3 d) => position += rotation * d;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         /// <summary>Turns by Euler angles in local space, as Unity's default.</summary>
         public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void LookAt(Vector3 point) => rotation = Quaternion.LookRotation(point - position);
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

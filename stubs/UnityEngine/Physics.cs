@@ -52,7 +52,6 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
         public Vector3 center = Vector3.zero;
-        public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
         /// <summary>Local size before the transform's scale.</summary>
         internal virtual Vector3 LocalSize => Vector3.one;
         public Bounds bounds
@@ -80,15 +79,12 @@ namespace UnityEngine
     public class CharacterController : Collider
     {
         public float radius = 0.5f, height = 2;
-        public bool isGrounded { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
-        public Vector3 velocity { get; private set; }
         internal override Vector3 LocalSize => new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2);
 
         /// <summary>Moves by motion one axis at a time, stopping at solid colliders.</summary>
         public CollisionFlags Move(Vector3 motion)
         {
-            Vector3 start = transform.position;
             collisionFlags = CollisionFlags.None;
             for (int axis = 0; axis < 3; axis++)
             {
@@ -105,8 +101,6 @@ namespace UnityEngine
                     collisionFlags |= axis == 1 ? (motion.y < 0 ? CollisionFlags.Below : CollisionFlags.Above) : CollisionFlags.Sides;
                 }
             }
-            isGrounded = (collisionFlags & CollisionFlags.Below) != 0;
-            velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
             return collisionFlags;
         }
     }
@@ -115,9 +109,7 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public bool isKinematic;
-        public bool useGravity;
         public void MovePosition(Vector3 p) => transform.position = p;
-        public void AddForce(Vector3 f) => velocity += f * Time.fixedDeltaTime;
     }
 
     public class Collision
@@ -125,21 +117,18 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
         public float distance { get; internal set; }
-        public Vector3 point { get; internal set; }
         public Transform transform => collider?.transform;
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~0;
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         /// <summary>Pairs that touched in the last step.</summary>
         internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
         const float Skin = 0.01f;
@@ -168,7 +157,6 @@ namespace UnityEngine
         {
             foreach (var rb in Engine.Components().OfType<Rigidbody>().Where(r => r.gameObject.activeInHierarchy && !r.isKinematic).ToList())
             {
-                if (rb.useGravity) rb.velocity += gravity * dt;
                 rb.transform.position += rb.velocity * dt;
             }
             var colliders = All().ToList();
@@ -208,7 +196,7 @@ namespace UnityEngine
             Vector3 dir = direction.normalized;
             foreach (var c in All())
                 if ((layerMask & (1 << c.gameObject.layer)) != 0 && !c.bounds.Contains(origin) && c.bounds.IntersectRay(origin, dir, out float d) && d <= maxDistance)
-                    hits.Add(new RaycastHit { collider = c, distance = d, point = origin + dir * d });
+                    hits.Add(new RaycastHit { collider = c, distance = d });
             return hits.OrderBy(h => h.distance).ToArray();
         }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.MaxValue, int layerMask = DefaultRaycastLayers)
@@ -217,7 +205,5 @@ namespace UnityEngine
             hit = hits.FirstOrDefault();
             return hits.Length > 0;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.MaxValue, int layerMask = DefaultRaycastLayers) =>
-            RaycastAll(origin, direction, maxDistance, layerMask).Length > 0;
     }
 }

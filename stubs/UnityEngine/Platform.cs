@@ -7,15 +7,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Space, Return, Escape, UpArrow, DownArrow, LeftArrow, RightArrow, LeftControl, RightControl, LeftShift, G }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { UpArrow, DownArrow, LeftArrow, RightArrow, LeftControl, RightControl }
+    public enum TouchPhase { Began, Ended }
 
     public struct Touch
     {
         public TouchPhase phase;
         public Vector2 position;
-        public int fingerId;
-        public Touch(TouchPhase phase, Vector2 position) { this.phase = phase; this.position = position; fingerId = 0; }
+        public Touch(TouchPhase phase, Vector2 position) { this.phase = phase; this.position = position; }
     }
 
     public static class Input
@@ -25,14 +24,12 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
         static readonly HashSet<string> keysDown = new HashSet<string>();
         public static Touch[] touches { get; private set; } = new Touch[0];
-        public static int touchCount => touches.Length;
 
         public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0;
         public static float GetAxisRaw(string name) => Math.Sign(GetAxis(name));
         public static bool GetButton(string name) => buttons.Contains(name);
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(string key) => keysDown.Contains(key.ToLowerInvariant());
-        public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key.ToString().ToLowerInvariant());
 
         /// <summary>Host: an axis held at a value until set again ("Horizontal", "Mouse ScrollWheel"...).</summary>
         public static void SetAxis(string name, float value) => axes[name] = value;
@@ -50,17 +47,15 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 750;
-        public static int height { get; set; } = 1334;
+        public static int width { get; } = 750;
     }
 
-    public enum RuntimePlatform { WindowsEditor, WindowsPlayer, OSXEditor, OSXPlayer, LinuxPlayer, IPhonePlayer, Android, WebGLPlayer }
+    public enum RuntimePlatform { WindowsEditor, WindowsPlayer, OSXEditor, OSXPlayer, IPhonePlayer, Android, WebGLPlayer }
 
     public static class Application
     {
         /// <summary>Set by the host.</summary>
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
-        public static bool isEditor => platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor;
         /// <summary>Records the scene asked for in Host.requestedScene.</summary>
         public static void LoadLevel(string name)
         {

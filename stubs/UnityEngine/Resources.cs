@@ -1,4 +1,4 @@
-// Plain stand-in for Unity's Resources (UnityEngine): assets the host puts under a path, or asset files
+// Plain stand-in for Unity's Resources (UnityEngine): asset files
 // shipped in a Resources folder beside the program (Resources/<path>.json, in place of Unity's asset files);
 // Load gives null for any other path, as Unity does for an asset that is not in a Resources folder.
 using System;
@@ -13,9 +13,6 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
-
-        /// <summary>Host: the asset found under path (a prefab from Host.Prefab, a ScriptableObject).</summary>
-        public static void Add(string path, Object asset) => assets[path] = asset;
 
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;

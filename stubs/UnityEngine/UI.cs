@@ -19,7 +19,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg) { foreach (var l in listeners.ToArray()) l(arg); }
     }
 }
@@ -30,14 +29,13 @@ namespace UnityEngine.UI
 
     public class Graphic : MonoBehaviour
     {
-        public Color color = Color.white;
         public RectTransform rectTransform => GetComponent<RectTransform>() ?? gameObject.AddComponent<RectTransform>();
     }
 
     public class Text : Graphic { public string text = ""; }
     public class Image : Graphic { public Sprite sprite; }
     public class Outline : MonoBehaviour { }
-    public class LayoutElement : MonoBehaviour { public float minHeight, minWidth; }
+    public class LayoutElement : MonoBehaviour { public float minHeight; }
 
     public class Selectable : MonoBehaviour { public bool interactable = true; }
 
@@ -77,10 +75,8 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            new Sprite { texture = texture, rect = rect };
+            new Sprite();
     }
 }
 
