@@ -71,7 +71,7 @@ namespace UnityEngine
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object waitingOn;
         float resumeAt;
-        int yieldFrame;
+        int yieldFrame = -1;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
@@ -92,7 +92,7 @@ namespace UnityEngine
         {
             if (done) return;
             if (owner == null || !owner.gameObject.activeInHierarchy) { done = true; return; }
-            if (stack.Count == 0 || waitingOn != null && !Ready() || yieldFrame > 0 && !Ready()) return;
+            if (stack.Count == 0 || !Ready()) return;
             while (stack.Count > 0)
             {
                 IEnumerator top = stack.Peek();
