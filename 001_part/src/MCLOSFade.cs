@@ -11,6 +11,7 @@ public class MCLOSFade : MonoBehaviour
 	private MasterCamera camController;
 	private RaycastHit[] fadeHits;
 	private List<Collider> fadeHitCollider;
+	private List<Renderer> fadeHitRenderer;
 	private List<Shader> fadeHitShader;
 	private List<float> fadeHitShaderAlpha;
 	
@@ -20,6 +21,7 @@ public class MCLOSFade : MonoBehaviour
 		camController = GetComponent("MasterCamera") as MasterCamera;
 		
     	fadeHitCollider = new List<Collider>();
+		fadeHitRenderer = new List<Renderer>();
 		fadeHitShader = new List<Shader>();
 		fadeHitShaderAlpha = new List<float>();
 		  
@@ -46,26 +48,14 @@ public class MCLOSFade : MonoBehaviour
 		// First, clear out the drawn hitlist collection
 		if (fadeHitCollider.Count > 0)
 		{
-			// Walks the lists backwards so the last entry can be removed each pass; all three
-			// lists stay the same length only while each collider adds one shader and one alpha.
+			// Walks the lists backwards so the last entry can be removed each pass; each entry
+			// holds one faded renderer with its own shader and alpha.
 			for (int i = fadeHitCollider.Count; i > 0; i--)
 			{		
 				int j = i-1;
 				
-				Collider c = fadeHitCollider[j] as Collider;
-				
 				List<Renderer> rend = new List<Renderer>();
-				
-				// Uses the collider's own renderer if there is one, otherwise all child renderers.
-				if (c.GetComponent<Renderer>())
-					rend.Add(c.GetComponent<Renderer>());
-				
-				if (rend.Count == 0)
-				{
-					Component[] rends = ((GameObject)c.gameObject).GetComponentsInChildren(typeof(Renderer));
-				  	foreach (Renderer rd in rends)
-						rend.Add(rd);
-				}
+				rend.Add(fadeHitRenderer[j]);
 				
 				for (int k = 0; k < rend.Count; k++)
 				{
@@ -87,6 +77,7 @@ public class MCLOSFade : MonoBehaviour
   				fadeHitShader.RemoveAt(fadeHitShader.Count-1);
 				fadeHitShaderAlpha.RemoveAt(fadeHitShaderAlpha.Count-1);
 				fadeHitCollider.RemoveAt(fadeHitCollider.Count-1);
+				fadeHitRenderer.RemoveAt(fadeHitRenderer.Count-1);
 			}
 		}
 		
@@ -114,6 +105,7 @@ public class MCLOSFade : MonoBehaviour
 				     continue;
 				
 				fadeHitCollider.Add(hit.collider);
+				fadeHitRenderer.Add(rend[i]);
 				
 			    if (rend[i])
 			    {				

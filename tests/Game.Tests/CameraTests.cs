@@ -60,14 +60,28 @@ public class CameraTests : SceneTest
         Input.SetAxis("Mouse ScrollWheel", 0);
         Assert.Equal(-15, rig.scroller.transform.localPosition.z, 2);
 
+        var tree = Make<BoxCollider>("Tree", new Vector3(5, 0, -10));
+        tree.gameObject.layer = 8;
+        var parts = new[] { ("Leaves", "Standard", 1f), ("Trunk", "Bark", 0.7f) };
+        foreach (var (name, shader, alpha) in parts)
+            Child(name, tree.transform, Vector3.zero).AddComponent<MeshRenderer>().material =
+                new Material(Shader.Find(shader)) { color = new Color(1, 1, 1, alpha) };
         occluder.transform.position = new Vector3(0, 0, -8);
+        tree.transform.position = new Vector3(0, 0, -10);
         Host.Step();
         Assert.Equal("Transparent/Diffuse", occluder.material.shader.name);
         Assert.Equal(0.2f, occluder.material.color.a);
+        Assert.All(tree.GetComponentsInChildren<Renderer>(), r => Assert.Equal(0.2f, r.material.color.a));
         occluder.transform.position = new Vector3(5, 0, -8);
+        tree.transform.position = new Vector3(5, 0, -10);
         Host.Step();
         Assert.Equal("Diffuse", occluder.material.shader.name);
         Assert.Equal(1, occluder.material.color.a);
+        foreach (var (name, shader, alpha) in parts)
+        {
+            var r = tree.transform.Find(name).GetComponent<Renderer>();
+            Assert.Equal((shader, alpha), (r.material.shader.name, r.material.color.a));
+        }
 
         scroll.enableCameraCollision = true;
         wall.transform.position = new Vector3(0, 0, -4);
