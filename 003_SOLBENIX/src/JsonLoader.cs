@@ -22,7 +22,7 @@ internal class JsonLoader {
       // The returned promise settles exactly once: rejected with one of the JL codes, or accepted
       // with the parsed value.
       Promise<DefT> defLoaded = new Promise<DefT>();
-      httpPromise.MatchVal(delegate(IHttpResponse response) {
+      httpPromise.Match(delegate(IHttpResponse response) {
         // A transport error takes precedence over the status code, so JL-1 is reported even when
         // the status looks like a success.
         if (response.error != null) {
@@ -52,7 +52,7 @@ internal class JsonLoader {
             });
           }
         }
-      });
+      }, defLoaded.Reject);
       return defLoaded;
     }
 }

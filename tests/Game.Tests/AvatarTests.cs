@@ -85,6 +85,17 @@ public class AvatarTests : ServiceTest
     }
 
     [Fact]
+    public void LoadAskedForWhileSignedOutIsRejected()
+    {
+        var loader = Make<LocalAssetLoader>("avatar");
+        var (_, err) = Wait(loader.Load(new Uri(server.AssetServer, "avatars/ada.json")));
+        Assert.Equal("AL-3", err.code);
+        Assert.Contains("HA-01: No valid oauth token", err.message);
+        Host.Step();
+        Assert.Equal(0, loader.transform.childCount);
+    }
+
+    [Fact]
     public void AttachmentIdlesStartPauseResumeAndReset()
     {
         AssetInfo info = LoadAvatar();
