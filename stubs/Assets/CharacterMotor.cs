@@ -1,6 +1,6 @@
 // Plain stand-in for the character motor of Unity's standard character controllers, which
 // FPSInputController requires: it moves the CharacterController by inputMoveDirection, jumps on
-// inputJump and falls with gravity.
+// inputJump, falls with gravity and is carried along by what it stands on.
 using UnityEngine;
 
 [RequireComponent(typeof(CharacterController))]
@@ -15,6 +15,8 @@ public class CharacterMotor : MonoBehaviour
 
 	private Vector3 velocity;
 	private CharacterController controller;
+	private Transform ground;
+	private Vector3 groundPosition;
 
 	void Awake()
 	{
@@ -23,6 +25,8 @@ public class CharacterMotor : MonoBehaviour
 
 	void Update()
 	{
+		if (ground)
+			controller.Move(ground.position - groundPosition);
 		velocity.x = inputMoveDirection.x * maxSpeed;
 		velocity.z = inputMoveDirection.z * maxSpeed;
 		if (grounded && inputJump)
@@ -32,5 +36,9 @@ public class CharacterMotor : MonoBehaviour
 		grounded = (flags & CollisionFlags.Below) != 0;
 		if (grounded && velocity.y < 0 || (flags & CollisionFlags.Above) != 0 && velocity.y > 0)
 			velocity.y = 0;
+		RaycastHit hit;
+		ground = grounded && Physics.Raycast(transform.position, -Vector3.up, out hit, controller.height) ? hit.transform : null;
+		if (ground)
+			groundPosition = ground.position;
 	}
 }

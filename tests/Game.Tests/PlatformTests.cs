@@ -78,4 +78,22 @@ public class PlatformTests : SceneTest
         Assert.Equal(new Vector3(2.5f, -0.125f, 0), spline.Interp(0.5f));
         Assert.Equal(new Vector3(4, 1, 0), spline.Interp(1));
     }
+
+    [Fact]
+    public void PlayerStandingOnAMovingPlatformRidesItToItsEnd()
+    {
+        var platform = Make<BoxCollider>("Platform", new Vector3(10, 0, 0));
+        platform.transform.localScale = new Vector3(2, 1, 2);
+        platform.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        var mover = platform.gameObject.AddComponent<MovingPlatform>();
+        Set(mover, "platform", platform.transform);
+        Set(mover, "startTransform", Make("Start", new Vector3(10, 0, 0)).transform);
+        Set(mover, "endTransform", Make("End", new Vector3(13, 0, 0)).transform);
+        Set(mover, "platformSpeed", 1f);
+        var player = Make<FPSInputController>("Player", new Vector3(10, 1.5f, 0), "Player");
+        Host.Run(2.9f);
+        Assert.InRange(platform.transform.position.x, 12.8f, 13);
+        Assert.Equal(platform.transform.position.x, player.transform.position.x, 2);
+        Assert.True(player.GetComponent<CharacterMotor>().grounded);
+    }
 }
