@@ -22,11 +22,18 @@ public class EffectTests : SceneTest
         var fan = Make<SM_rotateThis>("Fan");
         var rock = Make<SM_randomRotation>("Rock");
         var crystal = Make<SM_randomScale>("Crystal");
+        crystal.minScale = 3;
+        crystal.maxScale = 4;
         var bird = Make<Animation>("Bird");
-        bird.gameObject.AddComponent<SM_animRandomizer>().animList = new[] { new AnimationClip { name = "Fly" }, new AnimationClip { name = "Glide" } };
+        var birdRandomizer = bird.gameObject.AddComponent<SM_animRandomizer>();
+        birdRandomizer.animList = new[] { new AnimationClip { name = "Fly" }, new AnimationClip { name = "Glide" } };
+        birdRandomizer.minSpeed = 2;
+        birdRandomizer.maxSpeed = 3;
         var flag = Make<Animation>("Flag");
         flag.clip = new AnimationClip { name = "Wave" };
-        flag.gameObject.AddComponent<SM_animSpeedRandomizer>();
+        var flagRandomizer = flag.gameObject.AddComponent<SM_animSpeedRandomizer>();
+        flagRandomizer.minSpeed = 2;
+        flagRandomizer.maxSpeed = 3;
         var spark = Make<SM_destroyThisTimed>("Spark");
         spark.destroyTime = 0.5f;
         var shield = Rendered("Shield");
@@ -46,12 +53,12 @@ public class EffectTests : SceneTest
         Assert.Equal(Vector3.up, rock.transform.up);
         Assert.True(rock.transform.forward.z < 0.999f);
         float s = crystal.transform.localScale.x;
-        Assert.InRange(s, 1, 2);
+        Assert.InRange(s, 3, 4);
         Assert.Equal(Vector3.one * s, crystal.transform.localScale);
         string clip = Assert.Single(bird.played);
         Assert.Contains(clip, new[] { "Fly", "Glide" });
-        Assert.InRange(bird[clip].speed, 0.7f, 1.5f);
-        Assert.InRange(flag["Wave"].speed, 0.7f, 1.5f);
+        Assert.InRange(bird[clip].speed, 2, 3);
+        Assert.InRange(flag["Wave"].speed, 2, 3);
 
         Host.Run(0.8f);
         Assert.True(spark == null);
