@@ -42,7 +42,11 @@ public class CheckpointTests : SceneTest
         var box = tutorial.gameObject.AddComponent<CheckPointBoxTrigger>().Trigger1 = Make("Trigger1");
         var saved2 = tutorial.gameObject.AddComponent<Flash2CheckPointSave>().CheckPointSavedText = Make("Saved2");
         Host.Step();
+        PassOther(10, 30, 40);
         Assert.False(saved.activeSelf || button.gameObject.activeSelf || box.activeSelf || saved2.activeSelf);
+        Assert.Equal((0f, 1f, 0, 0), (respawn.SpawnPoint.position.x, Time.timeScale, audio.played.Count, padAudio.played.Count));
+        Host.Run(2);
+        Assert.False(saved2.activeSelf);
 
         MoveTo(cube, 10);
         Assert.Equal(10, respawn.SpawnPoint.position.x);
@@ -58,6 +62,7 @@ public class CheckpointTests : SceneTest
         Assert.Single(audio.played);
 
         MoveTo(cube, 30);
+        Assert.Equal(30, cube.transform.position.x);
         Assert.True(button.gameObject.activeSelf);
         button.onClick.Invoke();
         Assert.Equal(new Vector3(30, 0, 0), GameObject.Find("CheckPoint").transform.position);
@@ -108,6 +113,8 @@ public class CheckpointTests : SceneTest
                 points[i].material = new Material(Shader.Find("Used"));
                 sounds[i].enabled = false;
             }
+            PassOther(10 * k);
+            Assert.All(sounds.Skip(1), s => Assert.False(s.enabled));
             MoveTo(cube, 10 * k);
             for (int i = 1; i <= n; i++)
             {

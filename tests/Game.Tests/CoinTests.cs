@@ -40,6 +40,10 @@ public class CoinTests : SceneTest
         Assert.True(coins.EndPoint.activeSelf && coins.EndParticle.activeSelf);
         Assert.Equal(2, audio.played.Count);
 
+        MoveTo(cube, 30);
+        Assert.Equal("2/2", coins.countCoin.text);
+        Assert.Empty(botAudio.played);
+
         key.transform.position = new Vector3(30, 1, 0);
         Host.Step();
         Assert.True(key == null);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,11 @@ public class CutsceneTests : SceneTest
                 Assert.True((p[1] == "+") == (o is Camera cam ? cam.enabled : go.activeInHierarchy), token);
         }
     }
+
+    /// <summary>Each field's object: shown, clips played, camera enabled.</summary>
+    static string State(Component script) => string.Join(" ", script.GetType().GetFields()
+        .Select(f => f.GetValue(script) as GameObject ?? (f.GetValue(script) as Component)?.gameObject).Where(go => go != null)
+        .Select(go => $"{go.activeSelf}/{go.GetComponent<Animation>().played.Count}/{go.GetComponent<Camera>()?.enabled}"));
 
     [Theory]
     [InlineData(typeof(CamerSwitch), 2.5f, "CutCam:+ MainCamera:- CutCam:Cut anm:Block anm:RotateUp", "CutCam:- MainCamera:+ gameObject:-")]
@@ -63,6 +69,10 @@ public class CutsceneTests : SceneTest
         }
         else
         {
+            string before = State(script);
+            PassOther(0);
+            Assert.True(trigger);
+            Assert.Equal(before, State(script));
             Make<CharacterController>("Player", Vector3.zero, "Player");
             Host.Step();
             Check(script, during);

@@ -46,7 +46,14 @@ public class EffectTests : SceneTest
         power.Borderbar = Make("Border");
         power.redbarGlow = Make("RedGlow");
 
+        var roller = Make<BoxCollider>("Roller", new Vector3(0, -10, 0)).gameObject.AddComponent<RollerSound>();
+        roller.rollingsound = new AudioClip();
+        var rolling = roller.gameObject.AddComponent<AudioSource>();
+        Make<BoxCollider>("Saw", new Vector3(0.5f, -10, 0), "Enemy");
+        Make<BoxCollider>("Crate", new Vector3(0, -10.5f, 0));
+
         Host.Run(0.2f);
+        Assert.Single(rolling.played);
         Assert.Equal(0.8f, shield.material.GetFloat("_AllPower"), 3);
         Assert.False(power.ghostEffect.activeSelf || power.bluebarGlow.activeSelf || power.Borderbar.activeSelf || power.redbarGlow.activeSelf);
         Assert.True(spark != null);

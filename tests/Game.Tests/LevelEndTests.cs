@@ -72,7 +72,11 @@ public class LevelEndTests : SceneTest
         worldEnd.WorldEndScreen = Make("WorldEndScreen");
         worldEnd.endParticle = Make("EndParticle2");
         Host.Step();
-        Assert.False(win.endParticle.activeSelf || gameEnd.WorldEndScreen.activeSelf || world.ds.activeSelf || worldEnd.WorldEndScreen.activeSelf);
+        PassOther(10, 20, 30, 40);
+        Host.Run(5.2f);
+        Assert.False(win.endParticle.activeSelf || win.WinScreen.activeSelf || gameEnd.WorldEndScreen.activeSelf || world.ds.activeSelf || worldEnd.WorldEndScreen.activeSelf);
+        Assert.Equal(1, Time.timeScale);
+        Assert.Empty(Handheld.moviesPlayed);
 
         MoveTo(cube, 10);
         Assert.True(win.endParticle.activeSelf);

@@ -40,9 +40,14 @@ public class PlatformTests : SceneTest
         later.Switch = Make("Lever");
         var shown = Trigger<SwitchActive>("Shown", new Vector3(0, 0, 20));
         shown.switchActive = Make("Button");
-        Host.Run(0.5f);
+        var crate = Make<BoxCollider>("Crate", new Vector3(0, 0, 10));
+        Host.Step();
+        crate.transform.position = new Vector3(0, 0, 20);
+        Host.Run(1.1f);
+        UnityEngine.Object.Destroy(crate.gameObject);
         Assert.Equal(Vector3.zero, platform.transform.position);
-        Assert.False(later.Switch.activeSelf || shown.switchActive.activeSelf);
+        Assert.False(later.Switch.activeSelf || shown.switchActive.activeSelf || press.GetComponent<AudioSource>().played.Count > 0);
+        Assert.True(bridge.isTrigger && press.isTrigger);
 
         var player = Make<CharacterController>("Player", new Vector3(0, 0, 10), "Player");
         Host.Step();

@@ -34,6 +34,10 @@ public class RecordTests : SceneTest
                 if (type.GetField("obj") != null) type.GetField("obj").SetValue(goal, rigs);
                 else type.GetField("player").SetValue(goal, rig.GetComponent<Player>());
                 Host.Step();
+                string key = "attempts" + type.Name.Substring(8);
+                int stored = PlayerPrefs.GetInt(key);
+                PassOther(20);
+                Assert.Equal(stored, PlayerPrefs.GetInt(key));
                 // The cube finishes first after 2 deaths; the avatar's later run with 3 deaths keeps that best.
                 for (int d = mode == "PlayNormal" ? 2 : 3; d > 0; d--)
                 {
@@ -41,7 +45,7 @@ public class RecordTests : SceneTest
                     MoveTo(rig, 0);
                 }
                 MoveTo(rig, 20);
-                Assert.Equal(3, PlayerPrefs.GetInt("attempts" + type.Name.Substring(8)));
+                Assert.Equal(3, PlayerPrefs.GetInt(key));
                 Assert.Equal("3", rig.GetComponent<Player>().BestAttempts.text);
             }
     }
@@ -60,6 +64,8 @@ public class RecordTests : SceneTest
         }
         var cube = Make<BoxCollider>("Cube", default, "Player").gameObject;
         Host.Step();
+        PassOther(10, 20, 30);
+        Assert.Empty(Social.reported);
         for (int n = 1; n <= 24; n++)
         {
             typeof(LevelLeader).GetMethod("ScoreSend" + n).Invoke(leader, null);

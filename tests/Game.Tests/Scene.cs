@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,16 @@ public abstract class SceneTest : IDisposable
     protected static void MoveTo(GameObject go, float x)
     {
         go.transform.position = new Vector3(x, 0, 0);
+        Host.Step();
+    }
+
+    /// <summary>A box that is not the player stands at each x on the line for a frame, then is destroyed, so no
+    /// trigger sees it leave.</summary>
+    protected static void PassOther(params float[] xs)
+    {
+        var others = xs.Select(x => Make<BoxCollider>("Crate", new Vector3(x, 0, 0)).gameObject).ToList();
+        Host.Step();
+        others.ForEach(o => UnityEngine.Object.Destroy(o));
         Host.Step();
     }
 

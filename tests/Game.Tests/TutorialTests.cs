@@ -96,6 +96,7 @@ public class TutorialTests : SceneTest
         end.EndPointArrow = Make("EndPointArrow");
         var cube = Make<BoxCollider>("Cube", default, "Player").gameObject;
         Host.Step();
+        PassOther(10, 20);
         Assert.False(go.obj.JoyObj.activeSelf || go.GOText.activeSelf || coin.CoinCamera.enabled || end.EndpoinData.activeSelf);
         Host.Run(5.1f);
         Assert.True(go.GOText.activeSelf);
