@@ -102,6 +102,21 @@ public class DemoTests : ServiceTest
     }
 
     [Fact]
+    public void OutlineButtonTogglesOnlyWhileAnAnimatorIsInTheScene()
+    {
+        var toggle = Make<ToggleOutline>("Outlined");
+        var outline = toggle.GetComponent<Outline>();
+        var button = Button("ToggleOutline", toggle.Toggle);
+        button.onClick.Invoke();
+        Assert.True(outline.enabled);
+        Make<Animator>("Avatar");
+        button.onClick.Invoke();
+        Assert.False(outline.enabled);
+        button.onClick.Invoke();
+        Assert.True(outline.enabled);
+    }
+
+    [Fact]
     public void ActionControllerDrivesTheAttachmentIdlesBlinksControlsAndAvatar()
     {
         var ui = Make("UI");
