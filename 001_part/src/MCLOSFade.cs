@@ -54,21 +54,16 @@ public class MCLOSFade : MonoBehaviour
 			{		
 				int j = i-1;
 				
-				List<Renderer> rend = new List<Renderer>();
-				rend.Add(fadeHitRenderer[j]);
-				
-				for (int k = 0; k < rend.Count; k++)
+				Renderer rd = fadeHitRenderer[j];
+				if (rd)
 				{
-	 			  	if (rend[k])
+					// Restores the shader and alpha saved when this renderer was faded.
+					rd.material.shader = fadeHitShader[j] as Shader;
+					if (rd.material.HasProperty("_Color"))
 					{
-						// Restores the shader and alpha saved when this object was faded.
-						rend[k].material.shader = fadeHitShader[j] as Shader;
-						if (rend[k].material.HasProperty("_Color"))
-						{
-							Color restoredColor = rend[k].material.color;
-							restoredColor.a = fadeHitShaderAlpha[j];
-							rend[k].material.color = restoredColor;
-						}
+						Color restoredColor = rd.material.color;
+						restoredColor.a = fadeHitShaderAlpha[j];
+						rd.material.color = restoredColor;
 					}
 				}
 				
