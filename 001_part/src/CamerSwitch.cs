@@ -14,7 +14,7 @@ public class CamerSwitch : MonoBehaviour
 			MainCamera.GetComponent<Camera>().enabled = false;
 			CutCam.GetComponent<Animation>().Play ();
 			anm.GetComponent<Animation>().Play ("Block");
-			anm.GetComponent<Animation>().Play ("RotateUp");
+			anm.GetComponent<Animation>().Blend ("RotateUp");
 			// Two and a half seconds of cutscene before control returns to the main camera.
 			yield return new WaitForSeconds(2.5f);
 			// Disabling the trigger keeps the cutscene from replaying; the coroutine still

@@ -14,7 +14,7 @@ public class CarryTile : MonoBehaviour
         if (obj.gameObject.tag == "Player")
         {
             anm.GetComponent<Animation>().Play("TileFloat");
-            anm.GetComponent<Animation>().Play("DoorUp");
+            anm.GetComponent<Animation>().Blend("DoorUp");
             gameObject.SetActive(false);
         }
     }

@@ -23,11 +23,11 @@ public class TriggerColliderSwitch : MonoBehaviour {
             GetComponent<AudioSource>().PlayOneShot(switchpress);
 			//Animations
 			   obj.GetComponent<Animation>().Play("Revolve");
-				obj.GetComponent<Animation>().Play("Revolve2");
-				obj.GetComponent<Animation>().Play("PlatformRotate1");
-				obj.GetComponent<Animation>().Play("BotMovement2");
-				obj.GetComponent<Animation>().Play("BotMovementBack");
-				obj.GetComponent<Animation>().Play("RotateNode");
+				obj.GetComponent<Animation>().Blend("Revolve2");
+				obj.GetComponent<Animation>().Blend("PlatformRotate1");
+				obj.GetComponent<Animation>().Blend("BotMovement2");
+				obj.GetComponent<Animation>().Blend("BotMovementBack");
+				obj.GetComponent<Animation>().Blend("RotateNode");
 					
 				//Collider changed to solid
 

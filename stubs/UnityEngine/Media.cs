@@ -123,9 +123,16 @@ namespace UnityEngine
         {
             played.Add(name);
             playing = name;
-            foreach (var s in states.Values) s.enabled = s.name == name;
             this[name].time = 0;
+            foreach (var s in states.Values) s.enabled = s.name == name;
             return true;
+        }
+        /// <summary>Starts a clip by name (weights are not kept); the clips already playing go on.</summary>
+        public void Blend(string name, float targetWeight = 1, float fadeLength = 0.3f)
+        {
+            played.Add(name);
+            if (!this[name].enabled) this[name].time = 0;
+            this[name].enabled = true;
         }
         public void AddClip(AnimationClip c, string name) { this[name].clip = c; if (clip == null) clip = c; }
         internal override void Cloned() => played = new List<string>();

@@ -6,7 +6,7 @@ using Xunit;
 public class CutsceneTests : SceneTest
 {
     // Spec tokens: "field:+" camera enabled / object shown, "field:-" disabled / hidden or gone,
-    // "field:Clip" clip played on the field's Animation; "gameObject" is the trigger itself.
+    // "field:Clip" clip playing on the field's Animation; "gameObject" is the trigger itself.
     static void Check(Component script, string spec, bool invert = false)
     {
         foreach (string token in spec.Split(' ', StringSplitOptions.RemoveEmptyEntries))
@@ -15,7 +15,7 @@ public class CutsceneTests : SceneTest
             object o = p[0] == "gameObject" ? script.gameObject : script.GetType().GetField(p[0]).GetValue(script);
             var go = o as GameObject ?? ((Component)o).gameObject;
             if (p[1] != "+" && p[1] != "-")
-                Assert.Contains(p[1], go.GetComponent<Animation>().played);
+                Assert.True(go.GetComponent<Animation>()[p[1]].enabled, token);
             else if (invert)
                 ((Camera)o).enabled = p[1] == "-";
             else

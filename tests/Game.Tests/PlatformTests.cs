@@ -55,7 +55,8 @@ public class PlatformTests : SceneTest
         player.transform.position = new Vector3(0, 0, 20);
         Host.Step();
         Assert.Contains(rotator.switchpress, press.GetComponent<AudioSource>().played);
-        Assert.Equal("RotateNode", rotator.obj.GetComponent<Animation>().playing);
+        foreach (string clip in new[] { "Revolve", "Revolve2", "PlatformRotate1", "BotMovement2", "BotMovementBack", "RotateNode" })
+            Assert.True(rotator.obj.GetComponent<Animation>()[clip].enabled, clip);
         Assert.False(press.isTrigger);
         Assert.True(shown.switchActive.activeSelf);
         Assert.False(later.Switch.activeSelf);
