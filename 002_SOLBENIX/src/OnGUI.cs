@@ -238,6 +238,8 @@ public class OnGUI : MonoBehaviour {
 		Credits.SetActive (false);
 		FlummoxTitle.SetActive (true);
 		Maze.SetActive (true);
+		CubeParticle.SetActive (true);
+		DustStorm.SetActive (true);
 		SettingsButton.SetActive (true);
 		CheckSOLBENIX = true;
 		PlayButton.SetActive (true);

@@ -116,7 +116,7 @@ namespace SOLBENIX.Demos
 
         public void AttachmentSelectDropdownChange()
         {
-            if (!attachmentSelectDropdown) {
+            if (!attachmentSelectDropdown || assetInfo == null) {
                 return;
             }
 

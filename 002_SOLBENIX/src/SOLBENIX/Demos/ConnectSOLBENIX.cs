@@ -50,6 +50,7 @@ namespace SOLBENIX.Demos
 				PlayWithSOLBENIX.SetActive (false);
 				ConnectWithSOLBENIX.SetActive (false);
 				UserInfoPanel.gameObject.SetActive(false);
+				DisconnectSOLBENIXButton.gameObject.SetActive(false);
 
 			}
 			else
