@@ -34,10 +34,10 @@ namespace SOLBENIX {
             };
 
             Action accept = delegate () {
-                // A skeleton is required for success, so a def without one but with meshes or
-                // textures never accepts.
+                // A def with a skeleton accepts only once it has loaded; one without accepts when
+                // its meshes and textures are done.
                 if (!failed &&
-                    objDesc.skeleton != null &&
+                    (def.skeleton == null || objDesc.skeleton != null) &&
                     meshDoneCount == meshCount &&
                     textureDoneCount == textureCount &&
                     animDoneCount == animCount) {
@@ -110,6 +110,8 @@ namespace SOLBENIX {
                 // loader does nothing with these URLs
                 def.effects.Clear();
                 animDoneCount = animCount;
+                // The other loads may all have finished already, before this count was set.
+                accept();
             }
 
             return promise;

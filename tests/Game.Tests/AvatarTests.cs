@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -6,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using SOLBENIX;
+using SOLBENIX.JSON;
 using SolbenixService;
 using UnityEngine;
 using Xunit;
@@ -93,6 +95,19 @@ public class AvatarTests : ServiceTest
         Assert.Contains("HA-01: No valid oauth token", err.message);
         Host.Step();
         Assert.Equal(0, loader.transform.childCount);
+    }
+
+    [Fact]
+    public void ObjectWithoutASkeletonLoadsAndSkippedAnimationsCountAsDone()
+    {
+        Settings.oauth.token = "any";
+        ObjectDesc Load(string json, LodLevel level, bool parseAnimationData) => Loaded(new ObjectLoader().Load(server.AssetServer,
+            ObjectParser.Load<ObjectDef>(json).Match(def => def, err => null), new List<LodLevel> { level }, parseAnimationData));
+        ObjectDesc textured = Load("{\"materials\": {\"skin\": {\"stages\": [{\"texture\": \"textures/blank.png\"}]}}}", LodLevel.Low, true);
+        Assert.Equal(2, textured.textures["textures/blank.png"].width);
+        // Level None gives its meshes at once, before the skipped animations are counted.
+        ObjectDesc still = Load("{\"meshGroups\": [{\"url\": \"meshes/body\"}], \"effects\": {\"idle\": {\"url\": \"animation/skeletal/idle\"}}}", LodLevel.None, false);
+        Assert.Empty(still.meshes[LodLevel.None]["meshes/body"]);
     }
 
     [Fact]
