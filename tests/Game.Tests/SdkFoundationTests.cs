@@ -24,6 +24,7 @@ public class SdkFoundationTests : SceneTest
         [JsonName("source_url")] public Uri source;
     }
     class Part { public int count; public bool on; }
+    class Note { public char mark; public char[] tags; public DateTime? seen; public double ratio; public string _text; }
 
     [Fact]
     public void ObjectParserLoadsAndSavesANestedDocumentAndPlacesItsErrors()
@@ -44,6 +45,14 @@ public class SdkFoundationTests : SceneTest
         Doc again = null;
         ObjectParser.Load<Doc>(ObjectParser.Save(doc)).MatchVal(d => again = d);
         Assert.Equal(ObjectParser.Save(doc), ObjectParser.Save(again));
+
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        string saved = ObjectParser.Save(new Note { mark = 'x', tags = new[] { 'a', 'b' }, seen = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc), ratio = 0.25, _text = "hi" });
+        System.Globalization.CultureInfo.CurrentCulture = culture;
+        Assert.Contains("\"ratio\":0.25", saved);
+        Note note = ObjectParser.Load<Note>(saved).Match(n => n, e => throw new Exception(e.ToString()));
+        Assert.Equal(("x", "ab", new DateTime(2026, 1, 2, 3, 4, 5), 0.25, "hi"), (note.mark.ToString(), new string(note.tags), note.seen, note.ratio, note._text));
 
         Error err = null;
         ObjectParser.Load<Doc>("{\"parts\": [\n  {\"count\": 1.5}]}").Match(d => { }, e => err = e);

@@ -181,12 +181,11 @@ namespace SOLBENIX.JSON
     public string Parse(int depth) {
       switch (type) {
         case JSONType.intNum: {
-          // Numbers are formatted with the current culture, so a culture that uses ',' as the
-          // decimal mark would write text that is not valid JSON.
-          return "" + (long)val;
+          // Numbers are written in the invariant culture, so the decimal mark is always '.'.
+          return ((long)val).ToString(System.Globalization.CultureInfo.InvariantCulture);
         } break;
         case JSONType.floatNum: {
-          return "" + (double)val;
+          return ((double)val).ToString(System.Globalization.CultureInfo.InvariantCulture);
         } break;
         case JSONType.boolean: {
           return (bool)val ? "true" : "false";
@@ -218,8 +217,7 @@ namespace SOLBENIX.JSON
           var sb = new System.Text.StringBuilder("{");
           foreach (var pair in (Dictionary<string, JSONVal>)val) {
             if (sb.Length > 1) sb.Append(',');
-            // Keys are not escaped, so a key containing '"' or '\\' produces broken JSON.
-            sb.Append("\"" + pair.Key + "\":" + pair.Value.Parse(depth+1));
+            sb.Append("\"" + CleanForJSON(pair.Key) + "\":" + pair.Value.Parse(depth+1));
           }
           return sb.Append("}").ToString();
         } break;
@@ -353,6 +351,8 @@ namespace SOLBENIX.JSON
       } else if (objType == typeof(ulong)) {
         // An unchecked cast, so a ulong above long.MaxValue is stored as a negative number.
         return new JSONVal((long)(ulong)obj);
+      } else if (objType == typeof(char)) {
+        return new JSONVal((long)(char)obj);
       } else if (objType == typeof(float)) {
         return new JSONVal((double)(float)obj);
       } else if (objType == typeof(double)) {
@@ -393,7 +393,7 @@ namespace SOLBENIX.JSON
           var jsonNameAttr = field.GetCustomAttributes(true).SingleOrDefault(attr => attr is JsonNameAttribute) as JsonNameAttribute;
           fieldName = jsonNameAttr == null ? field.Name : jsonNameAttr.Name;
           // A single leading underscore is stripped, so "_name" is saved as "name". LoadObject
-          // does not strip it, so such fields are not read back unless JsonName is used.
+          // strips it the same way.
           if (fieldName[0] == '_') {
             fieldName = fieldName.Substring(1);
           }
@@ -411,24 +411,25 @@ namespace SOLBENIX.JSON
     static Result<object> LoadValue(Type type, JSONVal source, string input) {
       if (source.type == JSONType.intNum) {
         if (type == typeof(byte) || type == typeof(byte?)) {
-          // The narrowing casts are unchecked, so for example 300 loaded into a byte becomes 44.
-          return Result<object>.Val((byte)(long)source.val);
+          // The narrowing casts are checked, so for example 300 loaded into a byte is an error. Only
+          // ulong stays unchecked, as SaveValue writes one above long.MaxValue as a negative number.
+          return Result<object>.Val(checked((byte)(long)source.val));
         } else if (type == typeof(sbyte) || type == typeof(sbyte?)) {
-          return Result<object>.Val((sbyte)(long)source.val);
+          return Result<object>.Val(checked((sbyte)(long)source.val));
         } else if (type == typeof(short) || type == typeof(short?)) {
-          return Result<object>.Val((short)(long)source.val);
+          return Result<object>.Val(checked((short)(long)source.val));
         } else if (type == typeof(ushort) || type == typeof(ushort?)) {
-          return Result<object>.Val((ushort)(long)source.val);
+          return Result<object>.Val(checked((ushort)(long)source.val));
         } else if (type == typeof(int) || type == typeof(int?)) {
-          return Result<object>.Val((int)(long)source.val);
+          return Result<object>.Val(checked((int)(long)source.val));
         } else if (type == typeof(uint) || type == typeof(uint?)) {
-          return Result<object>.Val((uint)(long)source.val);
+          return Result<object>.Val(checked((uint)(long)source.val));
         } else if (type == typeof(long) || type == typeof(long?)) {
           return Result<object>.Val((long)source.val);
         } else if (type == typeof(ulong) || type == typeof(ulong?)) {
           return Result<object>.Val((ulong)(long)source.val);
         } else if (type == typeof(char) || type == typeof(char?)) {
-          return Result<object>.Val((char)(long)source.val);
+          return Result<object>.Val(checked((char)(long)source.val));
         } else if (type == typeof(float) || type == typeof(float?)) {
           return Result<object>.Val((float)(long)source.val);
         } else if (type == typeof(double) || type == typeof(double?)) {
@@ -457,8 +458,8 @@ namespace SOLBENIX.JSON
           ));
         }
       } else if (source.type == JSONType.str) {
-        if (type.IsEnum) {
-          return Result<object>.Val(Enum.Parse(type, (string)source.val));
+        if ((Nullable.GetUnderlyingType(type) ?? type).IsEnum) {
+          return Result<object>.Val(Enum.Parse(Nullable.GetUnderlyingType(type) ?? type, (string)source.val));
         } else if (type == typeof(string)) {
           return Result<object>.Val((string)source.val);
         } else if (type == typeof(Uri)) {
@@ -468,7 +469,7 @@ namespace SOLBENIX.JSON
             str = "https:" + str;
           }
           return Result<object>.Val(new Uri(Uri.EscapeUriString(str), UriKind.RelativeOrAbsolute));
-        } else if (type == typeof(DateTime)) {
+        } else if (type == typeof(DateTime) || type == typeof(DateTime?)) {
           // The parsed time is converted to UTC, so the Kind of a loaded value can differ from the
           // one that was saved.
           return Result<object>.Val(DateTime.Parse((string)source.val, null, System.Globalization.DateTimeStyles.AdjustToUniversal));
@@ -591,7 +592,8 @@ namespace SOLBENIX.JSON
         .ToDictionary(
           field => {
             var jsonNameAttr = field.GetCustomAttributes(true).SingleOrDefault(attr => attr is JsonNameAttribute) as JsonNameAttribute;
-            return jsonNameAttr == null ? field.Name : jsonNameAttr.Name;
+            string name = jsonNameAttr == null ? field.Name : jsonNameAttr.Name;
+            return name[0] == '_' ? name.Substring(1) : name;
           },
           field => field
         );
