@@ -12,6 +12,12 @@ namespace SOLBENIX {
         internal bool? autoStartBlinks;
         internal bool? autoStartAttachmentIdles;
 
+        /// <summary>
+        /// For ObjectParser, which loads the options UNetAssetLoader sends to the other copies.
+        /// </summary>
+        public LoadOptions() {
+        }
+
         public LoadOptions(MaterialType? materialType = null, List<LodSetting> lodSettings = null,
                                bool? loadSolbenixAnimations = null, bool? autoStartBlinks = null,
                                bool? autoStartAttachmentIdles = null) {

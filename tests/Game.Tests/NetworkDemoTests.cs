@@ -62,8 +62,12 @@ public class NetworkDemoTests : ServiceTest
 
         Assert.Single(Loaded(host.Load(user)).attachmentObjects);
         Assert.Equal("host seen", Loaded(hostSeen.GetComponent<LocalAssetLoader>().assetPromise).avatarObject.name);
-        Loaded(client.Load(new Uri(server.AssetServer, "outfits/1.json")));
+        Loaded(client.Load(new Uri(server.AssetServer, "outfits/1.json"), new LoadOptions(MaterialType.Unlit)));
         foreach (UNetAssetLoader copy in new[] { clientOnHost, clientSeen })
-            Assert.Empty(Loaded(copy.GetComponent<LocalAssetLoader>().assetPromise).attachmentObjects);
+        {
+            AssetInfo look = Loaded(copy.GetComponent<LocalAssetLoader>().assetPromise);
+            Assert.Empty(look.attachmentObjects);
+            Assert.StartsWith("SOLBENIX/Unlit/", look.avatarObject.GetComponentInChildren<SkinnedMeshRenderer>().material.shader.name);
+        }
     }
 }
