@@ -70,8 +70,8 @@ namespace SOLBENIX {
       Dictionary<string, HandleCookieValue> cookieHandlers = new Dictionary<string, HandleCookieValue>() {
         {"expires", (name, value, cookie) => {
           // Substring(5) skips a leading weekday and comma such as "Wed, ", leaving e.g.
-          // "09-Jun-21 10:18:14 UTC".
-          DateTime d = DateTime.ParseExact(value.Substring(5), "d-MMM-y HH:mm:ss 'UTC'", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
+          // "09-Jun-21 10:18:14 UTC" or "09 Jun 2021 10:18:14 GMT".
+          DateTime d = DateTime.ParseExact(value.Substring(5), new[] { "d-MMM-y HH:mm:ss 'UTC'", "d MMM yyyy HH:mm:ss 'GMT'" }, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
           // A two-digit year parses into 1900s-range values here; adding 100 years moves e.g. 1921
           // to 2021.
           if (d.Year < 2000)  {

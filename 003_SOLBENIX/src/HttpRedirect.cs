@@ -22,9 +22,8 @@ namespace SOLBENIX {
         // The loop has no hop limit, so a redirect cycle never finishes; only the first location
         // value is used.
         if (response.status >= 300 && response.status < 400 && response.headers.TryGetValue("location", out locationHeaders)) {
-          // Relative locations would make the Uri constructor throw, since an absolute URI is
-          // expected.
-          return Get(new Uri(locationHeaders[0]), headers, options);
+          // A relative location is resolved against the URL that was asked for.
+          return Get(new Uri(url, locationHeaders[0]), headers, options);
         } else {
           return Promise<IHttpResponse>.Val(response);
         }
@@ -41,10 +40,10 @@ namespace SOLBENIX {
         if (response.status >= 300 && response.status < 400 && response.headers.TryGetValue("location", out locationHeaders)) {
           if (response.status == 303) {
             // 303 changes method to GET
-            return Get(new Uri(locationHeaders[0]), headers, options);
+            return Get(new Uri(url, locationHeaders[0]), headers, options);
           } else {
             // Other 3xx codes resend the same body and method.
-            return Post(new Uri(locationHeaders[0]), postData, headers, options);
+            return Post(new Uri(url, locationHeaders[0]), postData, headers, options);
           }
         } else {
           return Promise<IHttpResponse>.Val(response);

@@ -156,7 +156,7 @@ public class SdkFoundationTests : SceneTest
     }
 
     [Fact]
-    public void RedirectResendsThePostOn307AndTurnsA303IntoAGet()
+    public void RedirectResendsThePostOn307AndTurnsA303WithARelativeLocationIntoAGet()
     {
         Server server = null;
         var bodies = new List<string>();
@@ -166,7 +166,7 @@ public class SdkFoundationTests : SceneTest
             switch (req.Url.AbsolutePath)
             {
                 case "/old": return (307, new[] { "Location", server.root + "form" }, "");
-                case "/form": return (303, new[] { "Location", server.root + "done" }, "");
+                case "/form": return (303, new[] { "Location", "/done" }, "");
                 default: return (200, none, "ok");
             }
         });
@@ -185,7 +185,8 @@ public class SdkFoundationTests : SceneTest
     public void CookiesSendBackWhatAResponseSet()
     {
         using var server = new Server((req, body) => req.Url.AbsolutePath == "/login"
-            ? (200, new[] { "Set-Cookie", "session=abc; expires=Thu, 31-Dec-99 23:59:59 UTC; path=/", "Set-Cookie", "theme=dark" }, "")
+            ? (200, new[] { "Set-Cookie", "session=abc; expires=Thu, 31-Dec-99 23:59:59 UTC; path=/", "Set-Cookie", "theme=dark",
+                "Set-Cookie", "lang=en; expires=Thu, 31 Dec 2099 23:59:59 GMT; path=/" }, "")
             : (200, none, ""));
         var cookies = new Cookies(Make<HttpWWW>("http"));
         Await(cookies.Get(server.Url("login")));
@@ -193,6 +194,7 @@ public class SdkFoundationTests : SceneTest
         string sent = server.requests[1].Headers["cookie"];
         Assert.Contains("session=abc", sent);
         Assert.Contains("theme=dark", sent);
+        Assert.Contains("lang=en", sent);
     }
 
     static byte[] Ascii(string s) => Encoding.ASCII.GetBytes(s);
