@@ -21,10 +21,9 @@ namespace SOLBENIX {
       Dictionary<string, string> queryParams = new Dictionary<string, string>();
       string[] overlayParams = queryParamStr.Split('&');
       foreach (string overlayParam in overlayParams) {
-        string[] nameValuePair = overlayParam.Split('=');
-        // Each pair must contain '='; otherwise index 1 throws. Later duplicates overwrite earlier
-        // ones.
-        queryParams[nameValuePair[0]] = nameValuePair[1];
+        string[] nameValuePair = overlayParam.Split(new char[] {'='}, 2);
+        // A name without '=' gets an empty value. Later duplicates overwrite earlier ones.
+        queryParams[nameValuePair[0]] = nameValuePair.Length > 1 ? nameValuePair[1] : "";
       }
       return queryParams;
     }

@@ -21,16 +21,20 @@ namespace SOLBENIX {
 
         // Called by JNI
         public void ReceiveAndroidOAuthResponse(string encodedValues) {
+            // Ignores responses that arrive when no sign-in is pending.
+            if (oauthPromise == null) {
+                return;
+            }
             var results = HttpUtil.ParseQueryParameters(encodedValues);
             string accessToken;
-            // A response with neither token nor error leaves the promise unsettled but still
-            // clears it.
             if (results.TryGetValue("token", out accessToken)) {
                 oauthPromise.Accept(accessToken);
             } else {
                 string error;
                 if (results.TryGetValue("error", out error)) {
                     oauthPromise.Reject(new Error(error, "OAI-1"));
+                } else {
+                    oauthPromise.Reject(new Error("The sign-in reply holds neither a token nor an error", "OAI-1"));
                 }
             }
 

@@ -23,6 +23,10 @@ namespace SOLBENIX {
 
         // Called by ObjC
         void RecieveIOSOpenUrl(string urlString) {
+            // Ignores URLs that arrive when no sign-in is pending.
+            if (oauthPromise == null) {
+                return;
+            }
             var uri = new Uri(urlString);
             // Values sit in the fragment after "#"; a URL with no fragment makes Substring throw.
             string encodedValues = uri.Fragment.Substring(1); // remove '#'
@@ -34,6 +38,8 @@ namespace SOLBENIX {
                 string error;
                 if (results.TryGetValue("error", out error)) {
                     oauthPromise.Reject(new Error(error, "OAI-1"));
+                } else {
+                    oauthPromise.Reject(new Error("The sign-in reply holds neither a token nor an error", "OAI-1"));
                 }
             }
             oauthPromise = null;

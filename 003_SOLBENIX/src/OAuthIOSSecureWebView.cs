@@ -37,6 +37,8 @@ namespace SOLBENIX {
                 string error;
                 if (results.TryGetValue("error", out error)) {
                     oauthPromise.Reject(new Error(error, "OASIOS-1"));
+                } else {
+                    oauthPromise.Reject(new Error("The sign-in reply holds neither a token nor an error", "OASIOS-1"));
                 }
             }
             oauthPromise = null;

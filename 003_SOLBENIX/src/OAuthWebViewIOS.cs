@@ -13,7 +13,7 @@ namespace SOLBENIX {
             if(oauthPromise == null) {
                 oauthPromise = new Promise<string>();
                 webView = Utility.InstantiateClass<IWebView>("SOLBENIX.WebViewIOS");
-                webView.Initialize(gameObject.name, "OnWebView", new Uri(Settings.oauth.iosRedirectUrl, UriKind.Relative));
+                webView.Initialize(gameObject.name, "OnWebView", new Uri(Settings.oauth.iosRedirectUrl));
                 webView.SetVisibility(true);
                 webView.LoadUrl(url);
             }
@@ -21,16 +21,16 @@ namespace SOLBENIX {
         }
 
         /// <summary>
-        /// Name differs from Unity's OnDestroy, so Unity never calls it.
+        /// Unity calls it when the object goes; the view exists only once Get has run.
         /// </summary>
-        void OnDestory() {
-            webView.OnDestroy();
+        void OnDestroy() {
+            webView?.OnDestroy();
         }
 
         void OnWebView(string oauthUrlString) {
             webView.SetVisibility(false);
-            // Parsed as relative and the fragment is read, which requires a "#" in the string.
-            var uri             = new Uri(oauthUrlString, UriKind.Relative);
+            // The fragment is read, which requires a "#" in the string.
+            var uri             = new Uri(oauthUrlString);
             string encodedValues = uri.Fragment.Substring(1); // remove '#'
             var results = HttpUtil.ParseQueryParameters(encodedValues);
             string accessToken;
@@ -40,6 +40,8 @@ namespace SOLBENIX {
                 string error;
                 if (results.TryGetValue("error", out error)) {
                     oauthPromise.Reject(new Error(error, "OAI-1"));
+                } else {
+                    oauthPromise.Reject(new Error("The sign-in reply holds neither a token nor an error", "OAI-1"));
                 }
             }
             oauthPromise = null;

@@ -106,6 +106,24 @@ public class SolbenixTests : ServiceTest
         Host.Step(); // the reply comes in a later frame
         sdk.SendMessage("ReceiveAndroidOAuthResponse", SignInRedirect(opened).Split('#')[1]);
         Assert.Equal("ada", Wait(connect).val.info.username);
+
+        // A reply may also carry a parameter with no value.
+        Solbenix.Disconnect();
+        var again = Solbenix.Connect(true);
+        Host.Step();
+        sdk.SendMessage("ReceiveAndroidOAuthResponse", SignInRedirect(opened).Split('#')[1] + "&remember");
+        Assert.Equal("ada", Wait(again).val.info.username);
+    }
+
+    [Fact]
+    public void IOSWebViewSignInReplyGivesTheToken()
+    {
+        var oauth = Make<OAuthWebViewIOS>("sign-in");
+        var url = new Uri(server.AuthorizeUrl + "?client_id=test&redirect_uri=" + Settings.oauth.iosRedirectUrl);
+        var token = oauth.Get(url);
+        Host.Step(); // the reply comes in a later frame
+        oauth.gameObject.SendMessage("OnWebView", SignInRedirect(url.ToString()));
+        Assert.Matches("^[0-9a-f]{48}$", Wait(token).val);
     }
 
     [Fact]
