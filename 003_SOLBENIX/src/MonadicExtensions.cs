@@ -39,7 +39,7 @@ namespace SOLBENIX
 					ValueT newValue = (ValueT)reference.Target;
 					return Result<ValueT>.Val (newValue);
 				} catch (Exception) {
-					return Result<ValueT>.Err (new Error("Cannot convert weak reference from " + reference.Target.GetType () + " to " + typeof(ValueT), "ME-3"));
+					return Result<ValueT>.Err (new Error("Cannot convert weak reference from " + reference.Target?.GetType () + " to " + typeof(ValueT), "ME-3"));
 				}
 			} else {
 				return Result<ValueT>.Err (new Error("Weak reference no longer contains a value", "ME-4"));
