@@ -35,7 +35,7 @@ public class CircularMotion : MonoBehaviour
 		
 		// Requires a CharacterController on the same object; the Move call below uses it every
 		// frame.
-		CharacterController controller = (CharacterController)GetComponent(typeof(CharacterController));
+		CharacterController controller = GetComponent<CharacterController>();
 		
 			moveDirection = new Vector3(Input.GetAxis("Horizontal"), 0, 0);
 			

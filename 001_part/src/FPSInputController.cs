@@ -17,7 +17,7 @@ public class FPSInputController : MonoBehaviour{
     public virtual void Awake()
     {
         bJump = true;
-        motor = (CharacterMotor)GetComponent(typeof(CharacterMotor));
+        motor = GetComponent<CharacterMotor>();
     }
     public virtual void OnGUI()
     {

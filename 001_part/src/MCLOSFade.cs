@@ -18,7 +18,7 @@ public class MCLOSFade : MonoBehaviour
 	void Awake()
 	{
 		// Requires a MasterCamera on the same object; without it Awake throws.
-		camController = GetComponent("MasterCamera") as MasterCamera;
+		camController = GetComponent<MasterCamera>();
 		
     	fadeHitCollider = new List<Collider>();
 		fadeHitRenderer = new List<Renderer>();
@@ -58,7 +58,7 @@ public class MCLOSFade : MonoBehaviour
 				if (rd)
 				{
 					// Restores the shader and alpha saved when this renderer was faded.
-					rd.material.shader = fadeHitShader[j] as Shader;
+					rd.material.shader = fadeHitShader[j];
 					if (rd.material.HasProperty("_Color"))
 					{
 						Color restoredColor = rd.material.color;
@@ -87,7 +87,7 @@ public class MCLOSFade : MonoBehaviour
 			
 			if (rend.Count == 0)
 			{
-				Component[] rends = ((GameObject)hit.collider.gameObject).GetComponentsInChildren(typeof(Renderer));
+				Component[] rends = hit.collider.gameObject.GetComponentsInChildren(typeof(Renderer));
 				foreach (Renderer rd in rends)
 					rend.Add(rd);
 			}

@@ -46,7 +46,7 @@ public class MCScroll : MonoBehaviour
 	
 	void Awake()
 	{
-		mc = GetComponent("MasterCamera") as MasterCamera;
+		mc = GetComponent<MasterCamera>();
 	}
 	
 	void Update()
@@ -129,18 +129,18 @@ public class MCScroll : MonoBehaviour
 				{
 					rends = meshHiding.meshObject.GetComponentsInChildren(typeof(Renderer));
 				  	for (int i = 0; i < rends.Length; i++)
-						rends[i].GetComponent<Renderer>().enabled = (false);
+						rends[i].GetComponent<Renderer>().enabled = false;
 				}
-				else ((Renderer)meshHiding.meshObject.GetComponent(typeof(Renderer))).GetComponent<Renderer>().enabled = false;
+				else meshHiding.meshObject.GetComponent<Renderer>().enabled = false;
 			} else
 			{
 				if (meshHiding.hideAllChildMesh == true)
 				{
 					rends = meshHiding.meshObject.GetComponentsInChildren(typeof(Renderer));
 				  	for (int i = 0; i < rends.Length; i++)
-						rends[i].GetComponent<Renderer>().enabled = (true);
+						rends[i].GetComponent<Renderer>().enabled = true;
 				}
-				else ((Renderer)meshHiding.meshObject.GetComponent(typeof(Renderer))).GetComponent<Renderer>().enabled = true;
+				else meshHiding.meshObject.GetComponent<Renderer>().enabled = true;
 			}
 		}
 	}

@@ -21,13 +21,13 @@ public class WorldEndScreen : MonoBehaviour
 	void  Start (){
 		if(PlayerPrefs.HasKey ("PlayNormal")){
 				Player = CubePlayer ;
-				MainCamera = GameObject.Find ("PlayerCamera").GetComponent(typeof (Camera)) as Camera;
+				MainCamera = GameObject.Find ("PlayerCamera").GetComponent<Camera>();
 		}
 		else if(PlayerPrefs.HasKey ("PlaySOLBENIX")){
 				Player = AvatarPlayer ;
-				MainCamera = GameObject.Find ("AvatarCamera").GetComponent(typeof (Camera)) as Camera;
+				MainCamera = GameObject.Find ("AvatarCamera").GetComponent<Camera>();
 		}
-		(EndCutScene.GetComponent(typeof (Camera)) as Camera).enabled = false;
+		EndCutScene.GetComponent<Camera>().enabled = false;
 		BlackFadePlain.SetActive (false);ds.SetActive (false);
 	}
 
@@ -44,14 +44,14 @@ public class WorldEndScreen : MonoBehaviour
 					EndCutScene.GetComponent<Camera>().enabled = true;
 					MainCamera.enabled= false;
 					EndCutScene.GetComponent<Animation>().Play("EndPan1");
-					(Player.GetComponent (typeof (AudioSource)) as AudioSource).enabled = false;
+					Player.GetComponent<AudioSource>().enabled = false;
 					GetComponent<AudioSource>().PlayOneShot (endSound);
 				// The cube player rises by animation, the avatar by a rigidbody velocity of speed
 				// along this trigger's up axis.
 				if(PlayerPrefs.HasKey ("PlayNormal"))
-				(Player.GetComponent(typeof (Animation)) as Animation).Play ("GoUp");
+				Player.GetComponent<Animation>().Play ("GoUp");
 				else if(PlayerPrefs.HasKey ("PlaySOLBENIX"))
-				(Player.GetComponent(typeof (Rigidbody)) as Rigidbody).velocity = transform.up * speed;
+				Player.GetComponent<Rigidbody>().velocity = transform.up * speed;
 					// This wait uses scaled time, so it must come before timeScale is set to zero
 					// or it would never end.
 					yield return new WaitForSeconds(5);
