@@ -13,10 +13,10 @@ public class LoadBest3 : MonoBehaviour
     public Player player;
 
     /// <summary>
-    /// Sentinel stored on first run meaning no record yet; it equals int.MaxValue, so any real
-    /// death count compares below it.
+    /// Sentinel stored on first run meaning no record yet: any real death count compares below
+    /// it.
     /// </summary>
-    int max_value = 2147483647;
+    int max_value = int.MaxValue;
 
     void Start()
     {
@@ -44,7 +44,7 @@ public class LoadBest3 : MonoBehaviour
         else
         {
             b_first_run = true;
-            player.bestattempts = player.deaths + 1; ;
+            player.bestattempts = player.deaths + 1;
             PlayerPrefs.SetInt(click_playerpref_key, max_value);
         }
     }
@@ -82,7 +82,7 @@ public class LoadBest3 : MonoBehaviour
         }
         else
         {
-            player.BestAttempts.text = string.Empty + player.bestattempts;
+            player.BestAttempts.text = "" + player.bestattempts;
         }
     }
 }

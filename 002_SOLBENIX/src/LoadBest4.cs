@@ -13,7 +13,7 @@ public class LoadBest4 : MonoBehaviour
     public Player player;
 
     public CheckPlayerOrCube obj;
-    int max_value = 2147483647;
+    int max_value = int.MaxValue;
 
     void Start()
     {
@@ -51,7 +51,7 @@ public class LoadBest4 : MonoBehaviour
         else
         {
             b_first_run = true;
-            player.bestattempts = player.deaths + 1; ;
+            player.bestattempts = player.deaths + 1;
             // Writing the sentinel makes the first finish always count as a new best, because any
             // deaths + 1 is below it.
             PlayerPrefs.SetInt(click_playerpref_key, max_value);
@@ -91,7 +91,7 @@ public class LoadBest4 : MonoBehaviour
         }
         else
         {
-            player.BestAttempts.text = string.Empty + player.bestattempts;
+            player.BestAttempts.text = "" + player.bestattempts;
         }
     }
 }

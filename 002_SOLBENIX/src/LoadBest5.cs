@@ -12,7 +12,7 @@ public class LoadBest5 : MonoBehaviour
     bool b_first_run;
     public Player player;
     public CheckPlayerOrCube obj;
-    int max_value = 2147483647;
+    int max_value = int.MaxValue;
 
     void Start()
     {
@@ -49,7 +49,7 @@ public class LoadBest5 : MonoBehaviour
         else
         {
             b_first_run = true;
-            player.bestattempts = player.deaths + 1; ;
+            player.bestattempts = player.deaths + 1;
             // A first-ever load stores the sentinel so that the first finish is always lower and
             // gets saved.
             PlayerPrefs.SetInt(click_playerpref_key, max_value);
@@ -89,7 +89,7 @@ public class LoadBest5 : MonoBehaviour
         }
         else
         {
-            player.BestAttempts.text = string.Empty + player.bestattempts;
+            player.BestAttempts.text = "" + player.bestattempts;
         }
     }
 }

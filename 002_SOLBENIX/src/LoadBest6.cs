@@ -12,7 +12,7 @@ public class LoadBest6 : MonoBehaviour
     bool b_first_run;
     public Player player;
     public CheckPlayerOrCube obj;
-    int max_value = 2147483647;
+    int max_value = int.MaxValue;
 
     void Start()
     {
@@ -50,7 +50,7 @@ public class LoadBest6 : MonoBehaviour
         else
         {
             b_first_run = true;
-            player.bestattempts = player.deaths + 1; ;
+            player.bestattempts = player.deaths + 1;
             // Saving the sentinel ensures the first finish on this device always beats the stored
             // value.
             PlayerPrefs.SetInt(click_playerpref_key, max_value);
@@ -89,7 +89,7 @@ public class LoadBest6 : MonoBehaviour
         }
         else
         {
-            player.BestAttempts.text = string.Empty + player.bestattempts;
+            player.BestAttempts.text = "" + player.bestattempts;
         }
     }
 }

@@ -11,7 +11,7 @@ public class LoadBest8 : MonoBehaviour
     bool b_first_run;
     public Player player;
     public CheckPlayerOrCube obj;
-    int max_value = 2147483647;
+    int max_value = int.MaxValue;
 
     void Start()
     {
@@ -47,7 +47,7 @@ public class LoadBest8 : MonoBehaviour
         else
         {
             b_first_run = true;
-            player.bestattempts = player.deaths + 1; ;
+            player.bestattempts = player.deaths + 1;
             // Storing the sentinel makes the first finish always qualify as a new best.
             PlayerPrefs.SetInt(click_playerpref_key, max_value);
         }
@@ -85,7 +85,7 @@ public class LoadBest8 : MonoBehaviour
         }
         else
         {
-            player.BestAttempts.text = string.Empty + player.bestattempts;
+            player.BestAttempts.text = "" + player.bestattempts;
         }
     }
 }

@@ -11,7 +11,7 @@ public class LoadBest9 : MonoBehaviour
     bool b_first_run;
     public Player player;
     public CheckPlayerOrCube obj;
-    int max_value = 2147483647;
+    int max_value = int.MaxValue;
 
     void Start()
     {
@@ -47,7 +47,7 @@ public class LoadBest9 : MonoBehaviour
         else
         {
             b_first_run = true;
-            player.bestattempts = player.deaths + 1; ;
+            player.bestattempts = player.deaths + 1;
             // The sentinel guarantees the first finish is lower than the stored value and so gets
             // saved.
             PlayerPrefs.SetInt(click_playerpref_key, max_value);
@@ -85,7 +85,7 @@ public class LoadBest9 : MonoBehaviour
         }
         else
         {
-            player.BestAttempts.text = string.Empty + player.bestattempts;
+            player.BestAttempts.text = "" + player.bestattempts;
         }
     }
 }
