@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.Networking;
 using SOLBENIX.JSON;
@@ -80,7 +79,6 @@ namespace SOLBENIX {
 			get {
 				return loadData;
 			}
-			[param: In]
 			set {
 				// Bit 0 is the only synced field. OnSerialize and OnDeserialize test this same
 				// bit.
@@ -92,7 +90,7 @@ namespace SOLBENIX {
 					OnLoadData(value);
 					syncVarHookGuard = false;
 				}
-				SetSyncVar<string>(value, ref loadData, dirtyBit);
+				SetSyncVar(value, ref loadData, dirtyBit);
 			}
 		}
 
@@ -150,22 +148,22 @@ namespace SOLBENIX {
 				writer.Write(loadData);
 				return true;
 			}
-			bool flag = false;
+			bool wroteDirtyBits = false;
 			if ((syncVarDirtyBits & 1u) != 0u)
 			{
-				if (!flag)
+				if (!wroteDirtyBits)
 				{
 					writer.WritePackedUInt32(syncVarDirtyBits);
-					flag = true;
+					wroteDirtyBits = true;
 				}
 				writer.Write(loadData);
 			}
-			if (!flag)
+			if (!wroteDirtyBits)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
 			}
 			// Returns true only when the field was dirty and written.
-			return flag;
+			return wroteDirtyBits;
 		}
 
 		public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -175,8 +173,8 @@ namespace SOLBENIX {
 				loadData = reader.ReadString();
 				return;
 			}
-			int num = (int)reader.ReadPackedUInt32();
-			if ((num & 1) != 0)
+			uint dirtyBits = reader.ReadPackedUInt32();
+			if ((dirtyBits & 1u) != 0u)
 			{
 				OnLoadData(reader.ReadString());
 			}
