@@ -35,7 +35,7 @@ public class ActivateCheckPoint : MonoBehaviour
     {
         // Restores normal time speed when the button is pressed.
         Time.timeScale = 1f;
-        // unit is never set in the shown code, so it stays 0 and the spawn point is the pad's own
+        // unit is never set, so it stays 0 and the spawn point is the pad's own
         // position.
         fwd = transform.TransformDirection(Vector3.forward) * unit;
         pos = transform.position + fwd;

@@ -14,7 +14,6 @@ public class MovingPlatform : MonoBehaviour
     Vector3 direction;
     Transform destination;
 
-    [SerializeField]
     // Start is called before the first frame update
     void Start()
     {
