@@ -118,10 +118,10 @@ namespace SOLBENIX
 
             if (actionDef.participants.Count > 0)
             {
-                var enter = actionDef.participants[0];
-                foreach (var states in enter.states)
+                var participant = actionDef.participants[0];
+                foreach (var state in participant.states)
                 {
-                    foreach (var cmd in states.onenter)
+                    foreach (var cmd in state.onenter)
                     {
                         if (cmd.command == "play")
                         {

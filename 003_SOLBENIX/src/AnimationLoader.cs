@@ -61,8 +61,8 @@ namespace SOLBENIX
                     // JSON carries no kind marker, so skeletal or morph is inferred from the URL
                     // path.
                     var isSkel = url.LocalPath.Contains("/animation/skeletal/");
-                    var isMorp = url.LocalPath.Contains("/animation/morph/");
-                    if (!isSkel && !isMorp) {
+                    var isMorph = url.LocalPath.Contains("/animation/morph/");
+                    if (!isSkel && !isMorph) {
                         promise.Reject(new Error("Unexpected animation keyframe type " + contentType[0], "ANIMLOAD-3"));
                         return;
                     }

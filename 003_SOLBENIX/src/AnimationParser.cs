@@ -83,7 +83,7 @@ namespace SOLBENIX {
     public static Result<SolbenixAnimationDef> ParseMarmAnimation(MarmLoader.IChunk marm) {
       // BitConverter reads in host byte order, so the little-endian file layout is only decoded
       // correctly on little-endian hosts.
-      if (!System.BitConverter.IsLittleEndian) {
+      if (!BitConverter.IsLittleEndian) {
         throw new Exception("Animation loader does not support big-endian platforms yet");
       }
 
@@ -284,7 +284,7 @@ namespace SOLBENIX {
     /// <returns>the parsed definition, or an Error</returns>
     private static Result<MarmAnimationDef> VerifyMarmAnimationDef(string jsonString, byte[] dataBytes, bool isSkeletal) {
       // A parse failure from the JSON loader is passed through unchanged as the Error.
-      return SOLBENIX.JSON.ObjectParser.Load<MarmAnimationDef>(jsonString).Match(
+      return ObjectParser.Load<MarmAnimationDef>(jsonString).Match(
         animDef => {
           if (animDef == null) {
             return Result<MarmAnimationDef>.Err(new Error("No binary animation keyframe data", "MARMANIM-23"));
@@ -371,7 +371,7 @@ namespace SOLBENIX {
     /// <param name="marm">Parsed Marm representation of an animation</param>
     /// <returns>The equivalent animation definition, or an Error</returns>
     public static Result<SolbenixAnimationDef> ParseCompactAnimation(MarmLoader.IChunk marm) {
-      if (!System.BitConverter.IsLittleEndian) {
+      if (!BitConverter.IsLittleEndian) {
         throw new Exception("Animation loader does not support big-endian platforms yet");
       }
 
@@ -533,7 +533,7 @@ namespace SOLBENIX {
           }
           // If rounding makes the sum of squares go over 1, Math.Sqrt returns NaN for that
           // component.
-          rotation[rotationElement] = (float)System.Math.Sqrt(1 - calculatedLargest);
+          rotation[rotationElement] = (float)Math.Sqrt(1 - calculatedLargest);
 
           // Only x is negated here, unlike the y and z negation in the other formats, together
           // with negating translation x.
@@ -606,20 +606,20 @@ namespace SOLBENIX {
           this.accumulator = (this.accumulator << 7) | (uint)(value & 0x7F);
           return null;
         } else {
-          uint sign = ((this.accumulator << 7) | value);
+          uint zigzag = ((this.accumulator << 7) | value);
           this.accumulator = 0u;
           // Zigzag decoding: 0→0, 1→-1, 2→1, 3→-2. Odd codes become negative deltas.
-          int signInt = ((sign & 1) != 0) ? (-(int)(sign / 2) - 1) : (int)sign / 2;
+          int delta = ((zigzag & 1) != 0) ? (-(int)(zigzag / 2) - 1) : (int)zigzag / 2;
           // The delta is added to the previous value in unsigned arithmetic, so a result below
           // zero wraps to a large value and fails the range check.
-          uint accumTimesTwo = (uint)signInt + prev;
-          this.prev = accumTimesTwo;
-          if (accumTimesTwo > this.maxQuantizedValue) {
+          uint quantized = (uint)delta + prev;
+          this.prev = quantized;
+          if (quantized > this.maxQuantizedValue) {
             return new Error("Quantized value out of range", "COMPANIM-11");
           }
           if (this.maxQuantizedValue != 0) {
             // Example: with min -1, max 1 and maxQuantizedValue 100, a stored 75 gives 0.5.
-            float normalizedValue = (float)accumTimesTwo / (float)this.maxQuantizedValue;
+            float normalizedValue = (float)quantized / this.maxQuantizedValue;
             float denormalizedValue = this.minimum * (1f - normalizedValue) + this.maximum * normalizedValue;
             output.Add(denormalizedValue);
           } else {
@@ -639,7 +639,7 @@ namespace SOLBENIX {
     };
 
 private static Result<CompactAnimationDef> VerifyCompactAnimationDef(string jsonString, byte[] dataBytes) {
-      return SOLBENIX.JSON.ObjectParser.Load<CompactAnimationDef>(jsonString).Match(
+      return ObjectParser.Load<CompactAnimationDef>(jsonString).Match(
           animDef => {
               if (animDef == null) {
                   return Result<CompactAnimationDef>.Err(new Error("No binary animation keyframe data", "COMPANIM-15"));

@@ -64,7 +64,7 @@ namespace SOLBENIX {
       // http://cgi.netscape.com/newsref/std/cookie_spec.html
 
         // Used to treat multiple comma seperated Set-Cookies as a single Set-Cookie.
-      const string COMMA_WITHOUT_WHITESPACE = @",\s(?!\d)";
+      const string COMMA_BETWEEN_COOKIES = @",\s(?!\d)";
 
       // Attribute names are matched lowercased, so "Expires" and "EXPIRES" reach the same handler.
       Dictionary<string, HandleCookieValue> cookieHandlers = new Dictionary<string, HandleCookieValue>() {
@@ -96,7 +96,7 @@ namespace SOLBENIX {
         cookie.Value = value;
       };
 
-      Regex commaMatcher = new Regex(COMMA_WITHOUT_WHITESPACE);
+      Regex commaMatcher = new Regex(COMMA_BETWEEN_COOKIES);
 
       foreach (string rawCookie in cookies) {
         if (rawCookie == null) {
@@ -108,24 +108,24 @@ namespace SOLBENIX {
         // expires date like "Wed, 09" does not split it.
         string[] splitCookies = commaMatcher.Split(rawCookie);
 
-        foreach (string f in splitCookies) {
+        foreach (string cookieString in splitCookies) {
           Cookie cookie = new Cookie();
           // Defaults the domain to the request host; a domain attribute later in the string
           // replaces it.
           cookie.Domain = strHost;
 
-          foreach (string cookieMetaData in f.Split(';')) {
+          foreach (string cookieMetaData in cookieString.Split(';')) {
             // Limit of 2 keeps any '=' inside the value; parts without '=' (such as "secure") are
             // ignored.
             string[] keyValueSets = cookieMetaData.Split(new char[] {'='}, 2);
             if (keyValueSets.Length == 2) {
-              string headerName = keyValueSets[0].Trim().ToLower();
-              string headerValue = keyValueSets[1].Trim();
+              string attributeName = keyValueSets[0].Trim().ToLower();
+              string attributeValue = keyValueSets[1].Trim();
               HandleCookieValue handler;
-              if (!cookieHandlers.TryGetValue(headerName, out handler)) {
+              if (!cookieHandlers.TryGetValue(attributeName, out handler)) {
                 handler = defaultHandler;
               }
-              handler(keyValueSets[0].Trim(), keyValueSets[1].Trim(), cookie);
+              handler(keyValueSets[0].Trim(), attributeValue, cookie);
             }
           }
           _cookieContainer.Add(cookie);

@@ -14,13 +14,12 @@ namespace SOLBENIX {
         float scale = image.width > image.height ? 1024f / image.width : 1024f / image.height;
         int scaleWidth = Mathf.FloorToInt(image.width * scale);
         int scaleHeight = Mathf.FloorToInt(image.height * scale);
-        Texture2D resizedImage;
-        resizedImage = new Texture2D(scaleWidth, scaleHeight);
+        Texture2D resizedImage = new Texture2D(scaleWidth, scaleHeight);
         for (int x = 0; x < scaleWidth; x++) {
           for (int y = 0; y < scaleHeight; y++) {
             // Samples the source by normalised coordinates, so the source texture must be
             // readable.
-            resizedImage.SetPixel(x, y, image.GetPixelBilinear((float)x / (float)scaleWidth, (float)y / (float)scaleHeight));
+            resizedImage.SetPixel(x, y, image.GetPixelBilinear((float)x / scaleWidth, (float)y / scaleHeight));
           }
         }
         resizedImage.Apply();
@@ -31,7 +30,7 @@ namespace SOLBENIX {
       // Posting starts only after the user confirms; the dialog is destroyed on both confirm and
       // failure.
       return feedPostUI.Show(image)
-        .Then<FeedElementModel>((newMessage) => {
+        .Then<FeedElementModel>((confirmed) => {
           GameObject.Destroy(feedPostGO);
           RestCache cache = ServiceProvider.Get().restCache;
           // The photo is uploaded first, and its id is then used in the feed post.

@@ -19,9 +19,9 @@ namespace SOLBENIX {
 
     public static Dictionary<string, string> ParseQueryParameters(string queryParamStr) {
       Dictionary<string, string> queryParams = new Dictionary<string, string>();
-      string[] overlayParams = queryParamStr.Split('&');
-      foreach (string overlayParam in overlayParams) {
-        string[] nameValuePair = overlayParam.Split(new char[] {'='}, 2);
+      string[] encodedParams = queryParamStr.Split('&');
+      foreach (string encodedParam in encodedParams) {
+        string[] nameValuePair = encodedParam.Split(new char[] {'='}, 2);
         // A name without '=' gets an empty value. Later duplicates overwrite earlier ones.
         queryParams[nameValuePair[0]] = nameValuePair.Length > 1 ? nameValuePair[1] : "";
       }

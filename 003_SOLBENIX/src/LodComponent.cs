@@ -50,7 +50,7 @@ namespace SOLBENIX
       float gizmoLength = 0.05f;
       // The white cube scales with the level's enum value divided by 3, so it matches the blue
       // cube at value 3.
-      float lodLength = ((int)currentLevel / 3.0f) * 0.05f;
+      float lodLength = ((int)currentLevel / (float)LodLevel.Maximum) * gizmoLength;
 
       // On the corner, show a blue cube for scale
       Gizmos.color = Color.blue;
@@ -133,13 +133,13 @@ namespace SOLBENIX
       }
 
       // Compute the screen width and height of the camera at the object's depth.
-      Vector3 left = camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, z));
+      Vector3 center = camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, z));
       Vector3 up = camera.ViewportToWorldPoint(new Vector3(0.5f, 1, z));
       Vector3 right = camera.ViewportToWorldPoint(new Vector3(1, 0.5f, z));
       // These are the distances from the viewport center to the top and right edges, each doubled
       // to give the full frustum size at depth z.
-      float width = Vector3.Distance(left, up) * 2.0f;
-      float height = Vector3.Distance(left, right) * 2.0f;
+      float height = Vector3.Distance(center, up) * 2.0f;
+      float width = Vector3.Distance(center, right) * 2.0f;
       float screenArea = width * height;
       if (screenArea == 0.0f) {
         return 100.0f;

@@ -53,10 +53,10 @@ namespace SOLBENIX {
             }
             else {
                 ServiceProvider.Get().skeletonLoader.Load(new Uri(baseUrl, def.skeleton.url)).Match(skel => {
-                    var bones = new BoneScaler(skel, def.skeleton.boneScales);
-                    boneScalerPromise.Accept(bones);
+                    var scaler = new BoneScaler(skel, def.skeleton.boneScales);
+                    boneScalerPromise.Accept(scaler);
                     objDesc.skeleton = skel;
-                    objDesc.scaler = bones;
+                    objDesc.scaler = scaler;
                     accept();
                 }, err => {
                     reject(err);

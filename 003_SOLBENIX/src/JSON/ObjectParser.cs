@@ -178,7 +178,7 @@ namespace SOLBENIX.JSON
     /// <summary>
     /// Serializes back to compact JSON text. depth is passed down but does not affect the output.
     /// </summary>
-    public string Parse(int depth) {
+    public string Serialize(int depth) {
       switch (type) {
         case JSONType.intNum: {
           // Numbers are written in the invariant culture, so the decimal mark is always '.'.
@@ -206,7 +206,7 @@ namespace SOLBENIX.JSON
             // The builder starts with the opening bracket, so Length > 1 means an element was
             // already written and a separator is needed.
             if (sb.Length > 1) sb.Append(',');
-            sb.Append(jv.Parse(depth+1));
+            sb.Append(jv.Serialize(depth+1));
           }
           return sb.Append("]").ToString();
         } break;
@@ -217,7 +217,7 @@ namespace SOLBENIX.JSON
           var sb = new System.Text.StringBuilder("{");
           foreach (var pair in (Dictionary<string, JSONVal>)val) {
             if (sb.Length > 1) sb.Append(',');
-            sb.Append("\"" + CleanForJSON(pair.Key) + "\":" + pair.Value.Parse(depth+1));
+            sb.Append("\"" + CleanForJSON(pair.Key) + "\":" + pair.Value.Serialize(depth+1));
           }
           return sb.Append("}").ToString();
         } break;
@@ -226,7 +226,7 @@ namespace SOLBENIX.JSON
     }
 
     public override string ToString() {
-      return Parse(0);
+      return Serialize(0);
     }
 
     /// <summary>
@@ -326,12 +326,12 @@ namespace SOLBENIX.JSON
 
     static JSONVal SaveValue(object obj, string skip) {
       if (obj == null) {
-        return new JSONVal((object)null, JSONType.obj);
+        return new JSONVal(null, JSONType.obj);
       }
 
       Type objType = obj.GetType();
       if (obj == null) {
-        return new JSONVal((object)null, JSONType.obj);
+        return new JSONVal(null, JSONType.obj);
       } else if (objType.IsEnum) {
         return new JSONVal(obj.ToString());
       } else if (objType == typeof(byte)) {
@@ -566,10 +566,10 @@ namespace SOLBENIX.JSON
       return Result<object>.Val(list);
     }
 
-    static Result<object> LoadDictionary(Type listType, Dictionary<string, JSONVal> source, string input) {
-      Type elementType = listType.GetGenericArguments()[1];
-      object dict = Activator.CreateInstance(listType);
-      MethodInfo addMethod = listType.GetMethod("Add");
+    static Result<object> LoadDictionary(Type dictType, Dictionary<string, JSONVal> source, string input) {
+      Type elementType = dictType.GetGenericArguments()[1];
+      object dict = Activator.CreateInstance(dictType);
+      MethodInfo addMethod = dictType.GetMethod("Add");
 
       foreach (var element in source) {
         var result = LoadValue(elementType, element.Value, input);
@@ -688,7 +688,7 @@ namespace SOLBENIX.JSON
   }
 
   public class ObjectParserError : Error {
-    public ObjectParserError(string mesage, string code) : base(mesage, code) {}
+    public ObjectParserError(string message, string code) : base(message, code) {}
     public static string NotNumericType = "ObjectParser: Variable isn't of a numeric type.";
     public static string NotFloatType = "ObjectParser: Variable isn't of a float type.";
     public static string NotBooleanType = "ObjectParser: Variable isn't a boolean.";
