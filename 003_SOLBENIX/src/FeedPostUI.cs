@@ -19,7 +19,7 @@ namespace SOLBENIX {
       imageElement.sprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), Vector2.zero, 100);
       LayoutElement layout = imageElement.GetComponent<LayoutElement>();
       // Height is set so the image keeps its aspect ratio at the element's current width.
-      layout.minHeight = image.height * (imageElement.rectTransform.rect.width / image.width);;
+      layout.minHeight = image.height * (imageElement.rectTransform.rect.width / image.width);
 
       gameObject.SetActive(true);
       showPromise = new Promise<Unit>();

@@ -8,7 +8,7 @@ internal class JsonLoader {
     }
 
     /// load a URL, deserialize it from JSON, and resolves the resulting DefT.
-    public Promise<DefT> Load<DefT>(System.Uri url) where DefT : class {
+    public Promise<DefT> Load<DefT>(Uri url) where DefT : class {
       // The second argument to Get is passed as null; the pending response is handed to the
       // overload below, so both entry points report errors the same way.
       Promise<IHttpResponse> httpPromise = ServiceProvider.Get().http.
@@ -18,7 +18,7 @@ internal class JsonLoader {
 
     /// given a pending http load, and the url it's loading, deserialize what
     /// it loads from JSON and resolves the resulting DefT.
-    public Promise<DefT> Load<DefT>(Promise<IHttpResponse> httpPromise, System.Uri url) where DefT : class {
+    public Promise<DefT> Load<DefT>(Promise<IHttpResponse> httpPromise, Uri url) where DefT : class {
       // The returned promise settles exactly once: rejected with one of the JL codes, or accepted
       // with the parsed value.
       Promise<DefT> defLoaded = new Promise<DefT>();
@@ -42,7 +42,7 @@ internal class JsonLoader {
                 "JSON URL " + url + " with status code " + response.status + " contained no response body",
                 "JL-3"));
           } else {
-            SOLBENIX.JSON.ObjectParser.Load<DefT>(text).
+            ObjectParser.Load<DefT>(text).
             Match(delegate(DefT def) {
               defLoaded.Accept(def);
             }, delegate(Error err)

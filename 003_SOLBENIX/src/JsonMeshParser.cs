@@ -155,12 +155,11 @@ public class JsonMeshParser {
       }
     }
 
-    MeshDesc meshDesc = new MeshDesc {
+    return new MeshDesc {
       mesh = mesh,
       materialSlot = meshDef.materialSlot,
       morphTargets = morphTargetData
     };
-    return meshDesc;
   }
 }
 }

@@ -38,35 +38,35 @@ namespace SOLBENIX {
             {
                 // Keys are suffixed with the app ID, so stored preferences are kept separate for
                 // each app on the same device.
-                return "solbenix_default_lod_settings_" + SOLBENIX.Settings.oauth.appID;
+                return "solbenix_default_lod_settings_" + Settings.oauth.appID;
             }
         }
 
         public static string materialTypeKey {
             get
             {
-                return "solbenix_default_material_type_" + SOLBENIX.Settings.oauth.appID;
+                return "solbenix_default_material_type_" + Settings.oauth.appID;
             }
         }
 
         public static string loadSolbenixAnimsTypeKey {
             get
             {
-                return "solbenix_default_load_solbenix_animations_" + SOLBENIX.Settings.oauth.appID;
+                return "solbenix_default_load_solbenix_animations_" + Settings.oauth.appID;
             }
         }
 
         public static string startBlinksTypeKey {
             get
             {
-                return "solbenix_default_auto_start_blinks_" + SOLBENIX.Settings.oauth.appID;
+                return "solbenix_default_auto_start_blinks_" + Settings.oauth.appID;
             }
         }
 
         public static string startAttachmentIdlesTypeKey {
             get
             {
-                return "solbenix_default_auto_start_attachment_idles_" + SOLBENIX.Settings.oauth.appID;
+                return "solbenix_default_auto_start_attachment_idles_" + Settings.oauth.appID;
             }
         }
 

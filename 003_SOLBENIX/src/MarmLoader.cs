@@ -123,7 +123,7 @@ namespace SOLBENIX
 
 			public MemoryViewReader MakeReader ()
 			{
-				return new MarmLoader.MemoryViewReader(bytes, offset, count);
+				return new MemoryViewReader(bytes, offset, count);
 			}
 
 			/// <summary>
@@ -132,7 +132,7 @@ namespace SOLBENIX
 			public byte[] GetChunkBytes ()
 			{
 				byte[] bytes = new byte[this.count];
-				System.Array.Copy(this.bytes, this.offset, bytes, 0, this.count);
+				Array.Copy(this.bytes, this.offset, bytes, 0, this.count);
 				return bytes;
 			}
 
@@ -274,7 +274,7 @@ namespace SOLBENIX
 						result.Reject(new Error("URL " + url + " contained no response body", "ML-3"));
 						return;
 					}
-					MarmLoader.Parse(bodyBytes, url).Match(
+					Parse(bodyBytes, url).Match(
 						chunk => result.Accept(chunk),
 						err => result.Reject(err)
 						);
@@ -293,14 +293,14 @@ namespace SOLBENIX
 			if (data == null) {
 				return Result<IChunk>.Err(new Error("URL " + url + " contained no response body", "ML-4"));
 			}
-			MarmLoader.MemoryViewReader reader = new MarmLoader.MemoryViewReader(data, 0, data.Length);
+			MemoryViewReader reader = new MemoryViewReader(data, 0, data.Length);
 			return reader.PeekBytes(4).Match (
 				signature => {
-					if (!MarmLoader.IsMarmSignature(signature) ) {
+					if (!IsMarmSignature(signature) ) {
 						// This is not a MARM file.
 						return Result<IChunk>.Err(new Error("URL " + url + " did not contain MARM header", "ML-5"));
 					}
-					return MarmLoader.ReadListChunk(reader).Match (
+					return ReadListChunk(reader).Match (
 						chunk => {
 							// This looks like a valid MARM file. Verify there is no garbage after the main chunk.
 							if (!reader.AtEnd()) {
@@ -323,14 +323,14 @@ namespace SOLBENIX
 		/// A chunk whose first four bytes are MARM nests further chunks; anything else is read as
 		/// raw data.
 		/// </summary>
-		private static Result<IChunk> ReadChunk (MarmLoader.MemoryViewReader reader)
+		private static Result<IChunk> ReadChunk (MemoryViewReader reader)
 		{
 			return reader.PeekBytes(4).Match(
 				signature => {
-					if (MarmLoader.IsMarmSignature(signature)) {
-						return MarmLoader.ReadListChunk(reader);
+					if (IsMarmSignature(signature)) {
+						return ReadListChunk(reader);
 					} else {
-						return MarmLoader.ReadDataChunk(reader);
+						return ReadDataChunk(reader);
 					}
 				},
 				err => Result<IChunk>.Err(err)
@@ -341,11 +341,11 @@ namespace SOLBENIX
 		/// Layout: "MARM", uint32 payload length, 4-byte type, 4 skipped bytes, then the children,
 		/// then padding.
 		/// </summary>
-		private static Result<IChunk> ReadListChunk (MarmLoader.MemoryViewReader reader)
+		private static Result<IChunk> ReadListChunk (MemoryViewReader reader)
 		{
 			return reader.ReadBytes(4).Match(
 				signature => {
-					if (!MarmLoader.IsMarmSignature(signature)) {
+					if (!IsMarmSignature(signature)) {
 						return Result<IChunk>.Err(new Error("Unexpected list chunk signature", "ML-9"));
 					}
 					return reader.ReadUInt32().Match(
@@ -363,7 +363,7 @@ namespace SOLBENIX
 													// malformed child cannot consume its parent's bytes;
 													// the first failing child aborts the whole list.
 													while (!childReader.AtEnd()) {
-														Result<IChunk> childChunk = MarmLoader.ReadChunk(childReader);
+														Result<IChunk> childChunk = ReadChunk(childReader);
 														if (childChunk.HasError()) {
 															return childChunk;
 														}
@@ -374,7 +374,7 @@ namespace SOLBENIX
 													// Padding is skipped on the parent reader after the
 													// whole payload, giving the next sibling an aligned
 													// start.
-													return reader.SkipToAlignment().Match(ok2 => Result<IChunk>.Val(new MarmLoader.ListChunk(type, children)), err => Result<IChunk>.Err(err));
+													return reader.SkipToAlignment().Match(ok2 => Result<IChunk>.Val(new ListChunk(type, children)), err => Result<IChunk>.Err(err));
 												},
 												err => Result<IChunk>.Err(err)
 												);
@@ -396,7 +396,7 @@ namespace SOLBENIX
 		/// Layout: 4-byte type, uint32 payload length, 8 skipped bytes, payload, then padding to
 		/// the alignment.
 		/// </summary>
-		private static Result<IChunk> ReadDataChunk (MarmLoader.MemoryViewReader reader)
+		private static Result<IChunk> ReadDataChunk (MemoryViewReader reader)
 		{
 			return reader.ReadBytes(4).Match(
 				signature => {
@@ -432,7 +432,7 @@ namespace SOLBENIX
 		private static bool SignatureMatchesAscii (byte[] signature, string asciiString)
 		{
 			// Exact byte comparison, so a signature of the wrong length never matches.
-			return System.Linq.Enumerable.SequenceEqual<byte>(signature, Encoding.ASCII.GetBytes(asciiString));
+			return signature.SequenceEqual(Encoding.ASCII.GetBytes(asciiString));
 		}
 	}
 }

@@ -15,10 +15,10 @@ namespace SOLBENIX
         private const string AssetVersion = "10";
 
         /// <summary>
-        /// The query value sent for each detail level; Low shares its string with AssetVersion.
+        /// The query value sent for each detail level.
         /// </summary>
         private static Dictionary<LodLevel, string> LodLookup = new Dictionary<LodLevel, string>{
-            {LodLevel.Low, AssetVersion},
+            {LodLevel.Low, "10"},
             {LodLevel.Medium, "50"},
             {LodLevel.Maximum, "100"}
         };
@@ -42,11 +42,11 @@ namespace SOLBENIX
             if (preferJsonMesh) {
 
                 // q=0 leaves binary out, so the server should answer with JSON.
-                headers["accept"] = FormatBinary + ";q=0;version=10," +
-                                    FormatJson + ";q=1;version=10";
+                headers["accept"] = FormatBinary + ";q=0;version=" + AssetVersion + "," +
+                                    FormatJson + ";q=1;version=" + AssetVersion;
             } else {
-                headers["accept"] = FormatBinary + ";q=1;version=10," +
-                                    FormatJson + ";q=0.5;version=10";
+                headers["accept"] = FormatBinary + ";q=1;version=" + AssetVersion + "," +
+                                    FormatJson + ";q=0.5;version=" + AssetVersion;
             }
 
             Promise<List<MeshDesc>> result = new Promise<List<MeshDesc>>();
@@ -92,7 +92,7 @@ namespace SOLBENIX
                             err => result.Reject(err)
                         );
                     } else if (contentTypes[0] == FormatBinary) {
-                        SOLBENIX.MarmLoader.Load(httpPromise, urlWithQuality).Match(
+                        MarmLoader.Load(httpPromise, urlWithQuality).Match(
                             marm => {
                                 skeletonPromise.Match(
                                     skeleton => BinaryMeshParser.ParseMeshGroup(marm, skeleton, parseMorphTargets).Match(

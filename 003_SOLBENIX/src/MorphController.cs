@@ -40,7 +40,7 @@ namespace SOLBENIX {
             // An effect id can run only once at a time; a second play while it runs is ignored,
             // not restarted.
             if (activeEffects.ContainsKey(effect.effectId)) {
-                UnityEngine.Debug.Log("*Warning* effect " + effect.effectId + " is already active!");
+                Debug.Log("*Warning* effect " + effect.effectId + " is already active!");
                 return;
             }
    

@@ -113,7 +113,7 @@ namespace SOLBENIX {
             context.Response.Close();
 
             if (restart) {
-                result = listener.BeginGetContext(ListenerCallback, listener);
+                listener.BeginGetContext(ListenerCallback, listener);
             }
             else {
                 listener.Close();
@@ -124,7 +124,7 @@ namespace SOLBENIX {
         /// The callers close the response after this call.
         /// </summary>
         void WriteResponse(HttpListenerResponse response, string responseString) {
-            var buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
+            var buffer = Encoding.UTF8.GetBytes(responseString);
             response.ContentLength64 = buffer.Length;
             var output = response.OutputStream;
             output.Write(buffer, 0, buffer.Length);

@@ -107,7 +107,7 @@ namespace SOLBENIX.JSON
       } else if (state.IsString("null")) {
         // The only null form ObjectParser knows, and the one it saves.
         Skip(ref state, 4);
-        val = new JSONVal((object)null, JSONType.obj);
+        val = new JSONVal(null, JSONType.obj);
       } else {
         err = IllegalCharacter(state, JSONError.IllegalCharacterExpectValue);
       }
